@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Relies on the base class for all behaviour; ChangeState does nothing here.
+/// </summary>
+public class EspartanoAnimationController : EnemyAnimationController {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Legionario (enemigo cuadrilatero)
+/// </summary>
+public class LegionarioController : EnemyController
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

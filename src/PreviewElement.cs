@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PreviewElement : MonoBehaviour
+{
+    public ELEMENT_TYPE type;   
+}

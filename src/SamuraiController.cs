@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing of its own. All behaviour comes from EnemyController.
+/// </summary>
+public class SamuraiController : EnemyController
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

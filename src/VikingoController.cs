@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Vikingo Controller
+/// </summary>
+public class VikingoController : EnemyController
+{
+}
