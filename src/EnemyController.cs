@@ -417,7 +417,7 @@ public class EnemyController : MonoBehaviour
 			{
 				this.ChangeState(ENEMY_STATE.DEAD);
 			}
-			// Quest attribution uses deadDamage's origin, not the killing hit's origin.
+			this.deadDamage.originDamage = d.originDamage;
 			if (this.deadDamage.originDamage.Equals(Damage.ORIGIN_DAMAGE.ARROW))
 			{
 				QuestManager.instance.CastDeadArrow(type);

@@ -37,7 +37,7 @@ public class GUIManagerMenu : MonoBehaviour
     public QuestPanel questPanelScript;
 
     [Header("Loading")]
-    public LoadingScreen loadingScreen;
+    public LoadingScreenInit loadingScreen;
     public FadeBlack fadeBlack;
     public GameObject adsBlocker;
     public Transform loadingLabel;
@@ -779,7 +779,8 @@ public class GUIManagerMenu : MonoBehaviour
         }
 
         ResetPanels();
-        loadingScreen.gameObject.SetActive(true);
+        // A copy is shown, because the loading screen destroys itself once the scene is loaded.
+        Instantiate(loadingScreen).gameObject.SetActive(true);
     }
 
     public void ActivateLevelChest()

@@ -587,8 +587,7 @@ public class GameManager : MonoBehaviour
             GUIManagerMenu.instance.OpenMainPanel(true);
             SoundManager.instance.PlayMusic(menuMusic, true, 1f);
         }
-        // This adds a new handler on every call. Each call adds one more ActivateLoadingScreen
-        // handler to the static event.
+        // The handler runs once: FadeBlack clears its handlers after raising them.
         FadeBlack.OnFadeBlack += GUIManagerMenu.instance.ActivateLoadingScreen;
         GUIManagerMenu.instance.loadingScreen.sceneToLoad = scene;
         GUIManagerMenu.instance.fadeBlack.StartFadeBlack();

@@ -1,0 +1,5 @@
+public enum BASE_TYPE
+{
+	TOWER,
+	STRATEGIC
+}

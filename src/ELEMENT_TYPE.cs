@@ -1,0 +1,59 @@
+// The game's item and enemy catalogue: every arrow, bow, bracer, tower,
+// strategic object and enemy kind has one member.
+public enum ELEMENT_TYPE
+{
+	NO_ITEM,
+
+	// arrows
+	ARROW_NORMAL,
+	ARROW_FIRE,
+	ARROW_ICE,
+	ARROW_POISON,
+	ARROW_ELECTRIC,
+	ARROW_EXPLOSIVE,
+	ARROW_STUN,
+
+	// bows
+	BOW_BONE,
+	BOW_BONE_CRUSHER,
+	BOW_GOBLIN,
+	BOW_DRAGON,
+	BOW_ELVEN,
+	BOW_GUARDIAN,
+	BOW_DARK_ELVEN,
+	BOW_MITHRIL,
+
+	// bracers
+	BRACER_SOFT_LEATHER,
+	BRACER_GOBLIN,
+
+	// towers
+	TOWER_ARCHER,
+	TOWER_FIRE,
+	TOWER_ICE,
+	TOWER_POISON,
+	TOWER_ELECTRIC,
+	TOWER_EXPLOSIVE,
+	TOWER_STUN,
+
+	// strategic objects
+	STRATEGIC_SPIKES,
+	STRATEGIC_BARREL,
+
+	// enemies
+	ASESINO,
+	BRUJO,
+	ESCUDERO,
+	ESPARTANO,
+	FRAILE,
+	GALO,
+	GLADIADOR_MEDIANO,
+	GLADIADOR_PESADO,
+	GUERRERO_CELTA,
+	HEREJE,
+	LEGIONARIO,
+	MEDIEVAL,
+	SAMURAI,
+	VIKINGO,
+	VIKINGO_GRANDE
+}

@@ -1,0 +1,10 @@
+public enum EasingType
+{
+	STEP,
+	LINEAR,
+	SINE,
+	QUADRATIC,
+	CUBIC,
+	QUARTIC,
+	QUINTIC
+}

@@ -1,0 +1,38 @@
+// Steps of the first-time flow, numbered in the order the player meets them
+// (analytics only sends a step whose number is above the last one sent).
+public enum FTUE_STEP_NAME
+{
+	CargaPantallaUnity = 1,
+	CargaPantallaSkull,
+	PulsaTocarParaEmpezar,
+	EmpiezaCarga_1,
+	TerminaCarga_1,
+	PulsaStartBattle_1,
+	GolpeaZombie_1,
+	PulsaX5,
+	GolpeaZombie_2,
+	PulsaStartBattle_2,
+	PulsaStartBattle_3,
+	ApareceReward_1,
+	PulsaReward_1,
+	PulsaInventario,
+	CargaInventario,
+	PulsaLevel1,
+	PulsaLevel1x0,
+	PulsaLevel2x12,
+	PulsaBows,
+	PulsaBowsLevel1,
+	PulsaBracers,
+	PulsaBracersLevel1,
+	PulsaGoToBattle,
+	CargaPantalla,
+	ApareceConstruyeTorres_2,
+	PulsaStartBattle_4,
+	TerminaOleada_1_1,
+	PulsaStartBattle_5,
+	TerminaOleada_1_2,
+	PulsaStartBattle_6,
+	TerminaOleada_1_3,
+	ApareceReward_2,
+	PulsaReward_2
+}

@@ -1,0 +1,4 @@
+public enum MESSAGE_TYPE
+{
+	DAMAGE
+}

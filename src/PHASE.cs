@@ -1,0 +1,5 @@
+public enum PHASE
+{
+	CONSTRUCTION,
+	ACTION
+}

@@ -1,0 +1,32 @@
+// Keys of PersistentDataObject's string values; the names are analytics parameter names.
+public enum STRING_PARAMS
+{
+	clientVersion,
+	commonScreen,
+	customADName,
+	customADScreen,
+	customADType,
+	ftueStepName,
+	guiInteractor,
+	itemName,
+	itemType,
+	levelUpName,
+	missionEquippedBow,
+	missionEquippedBracer,
+	missionID,
+	missionName,
+	missionQuiverSlot1Name,
+	missionQuiverSlot2Name,
+	missionQuiverSlot3Name,
+	missionQuiverSlot4Name,
+	missionQuiverSlot5Name,
+	productID,
+	realCurrencyType,
+	screenNext,
+	terminationReason,
+	towerName,
+	transactionID,
+	transactionReceipt,
+	transactionReceiptSignature,
+	transactionServer
+}

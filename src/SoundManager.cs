@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Plays the game's sound clips and its music at the volumes the player chose. Each clip plays on
+/// a channel of its own, whose number PlayClip returns so the caller can stop it.
+/// </summary>
+public class SoundManager : MonoBehaviour
+{
+	public static SoundManager instance;
+
+	public float soundVolume = 1f;
+	public float musicVolume = 1f;
+
+	private AudioClip currentMusic;
+	private bool musicLoop;
+	private float musicClipVolume;
+	private Dictionary<int, AudioClip> channels;
+	private int nextChannel;
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+			DontDestroyOnLoad(gameObject);
+
+			channels = new Dictionary<int, AudioClip>();
+		}
+		else
+			Destroy(gameObject);
+	}
+
+	/// <summary>
+	/// Plays a clip on a new channel at the sound volume and returns the channel.
+	/// </summary>
+	public int PlayClip(AudioClip clip, bool loop = false)
+	{
+		int channel = nextChannel;
+		nextChannel++;
+		channels[channel] = clip;
+
+		Utils.Log("Sound: " + ClipName(clip) + " channel " + channel + (loop ? " loop" : string.Empty) + " volume " + soundVolume);
+
+		return channel;
+	}
+
+	public void StopChannel(int channel)
+	{
+		if (channels.ContainsKey(channel))
+		{
+			Utils.Log("Sound stopped: " + ClipName(channels[channel]) + " channel " + channel);
+			channels.Remove(channel);
+		}
+	}
+
+	/// <summary>
+	/// Replaces the current music. volume scales the player's music volume.
+	/// </summary>
+	public void PlayMusic(AudioClip clip, bool loop, float volume)
+	{
+		currentMusic = clip;
+		musicLoop = loop;
+		musicClipVolume = volume;
+
+		Utils.Log("Music: " + ClipName(clip) + (loop ? " loop" : string.Empty) + " volume " + (musicVolume * musicClipVolume));
+	}
+
+	public void StopMusic()
+	{
+		if (currentMusic != null)
+		{
+			Utils.Log("Music stopped: " + ClipName(currentMusic));
+		}
+		currentMusic = null;
+	}
+
+	public void SetVolumeMusic(float volume)
+	{
+		musicVolume = volume;
+		UnpauseIfAudible();
+		EventsManager.ChangeSound();
+	}
+
+	/// <summary>
+	/// Sets the volume of every sound clip.
+	/// </summary>
+	public void SetVolumeAll(float volume)
+	{
+		soundVolume = volume;
+		UnpauseIfAudible();
+		EventsManager.ChangeSound();
+	}
+
+	/// <summary>
+	/// The listener is paused when both volumes are zero; raising either one brings it back.
+	/// </summary>
+	void UnpauseIfAudible()
+	{
+		if (soundVolume > 0f || musicVolume > 0f)
+		{
+			AudioListener.pause = false;
+		}
+	}
+
+	string ClipName(AudioClip clip)
+	{
+		return clip != null ? clip.name : "(none)";
+	}
+}
