@@ -68,7 +68,6 @@ public class ChestPanel : MonoBehaviour
 		this.shopChest = shopChest;
 		rewardIndex = 0;
 
-		GachaManager.instance.RollChest(chestType);
 		GachaManager.instance.GiveRewards();
 
 		// The shop, map and level chests are reported by their callers.

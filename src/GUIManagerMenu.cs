@@ -580,6 +580,8 @@ public class GUIManagerMenu : MonoBehaviour
 
     public void OpenChestPanel(GachaManager.CHEST_TYPES chestType, bool shopChest = false)
     {
+        // Rolled here, so the analytics that callers record right after this see this chest's rewards.
+        GachaManager.instance.RollChest(chestType);
         PersistentDataObject.instance.SetString(STRING_PARAMS.screenNext, SCREENS.cofre.ToString());
         AnalyticsManager.instance.ScreenChange();
         PersistentDataObject.instance.SetString(STRING_PARAMS.commonScreen, SCREENS.cofre.ToString());

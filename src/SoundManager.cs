@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game's sound clips and its music at the volumes the player chose. Each clip plays on
-/// a channel of its own, whose number PlayClip returns so the caller can stop it.
+/// a channel of its own, whose number PlayClip returns so the caller can stop it. The engine
+/// stand-in has no audio output: what plays is kept as state and logged.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
@@ -13,8 +14,7 @@ public class SoundManager : MonoBehaviour
 	public float musicVolume = 1f;
 
 	private AudioClip currentMusic;
-	private bool musicLoop;
-	private float musicClipVolume;
+	// The looping clips still playing, by channel; a one-shot clip is over once played.
 	private Dictionary<int, AudioClip> channels;
 	private int nextChannel;
 
@@ -38,7 +38,10 @@ public class SoundManager : MonoBehaviour
 	{
 		int channel = nextChannel;
 		nextChannel++;
-		channels[channel] = clip;
+		if (loop)
+		{
+			channels[channel] = clip;
+		}
 
 		Utils.Log("Sound: " + ClipName(clip) + " channel " + channel + (loop ? " loop" : string.Empty) + " volume " + soundVolume);
 
@@ -60,10 +63,8 @@ public class SoundManager : MonoBehaviour
 	public void PlayMusic(AudioClip clip, bool loop, float volume)
 	{
 		currentMusic = clip;
-		musicLoop = loop;
-		musicClipVolume = volume;
 
-		Utils.Log("Music: " + ClipName(clip) + (loop ? " loop" : string.Empty) + " volume " + (musicVolume * musicClipVolume));
+		Utils.Log("Music: " + ClipName(clip) + (loop ? " loop" : string.Empty) + " volume " + (musicVolume * volume));
 	}
 
 	public void StopMusic()

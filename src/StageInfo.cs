@@ -186,6 +186,8 @@ public class StageInfo : MonoBehaviour
 		LevelSettings.instance.guiManager.ShowActionUI();
 		AnalyticsManager.instance.WaveStarted();
 		StartCoroutine(SpawnEnemies(first, last));
+		// A wave left without enemies (fewer enemies than waves) is over at once.
+		CheckEnemiesLeft();
 	}
 
 	IEnumerator SpawnEnemies(int first, int last)

@@ -365,8 +365,8 @@ public class UserManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spends one arrow of a quiver slot (and of the player's). The basic arrow of slot 0 is never
-	/// spent.
+	/// Spends one arrow of a quiver slot, and of the player's, for a shot. The basic arrow of slot
+	/// 0 is never spent.
 	/// </summary>
 	public void UseArrow(int slot)
 	{
@@ -374,6 +374,19 @@ public class UserManager : MonoBehaviour
 		{
 			selectedArrows[slot].amount--;
 			GetArrowAmount(selectedArrows[slot].arrow).amount--;
+			ShowSlotAmount(slot);
+		}
+	}
+
+	/// <summary>
+	/// Shows a quiver slot's arrows on the battle's item bar and in the mission's analytics.
+	/// </summary>
+	void ShowSlotAmount(int slot)
+	{
+		LevelSettings.instance.guiManager.UpdateArrowAmount(slot, selectedArrows[slot].amount);
+		if (slot <= slotAmounts.Length)
+		{
+			PersistentDataObject.instance.SetInt(slotAmounts[slot - 1], selectedArrows[slot].amount);
 		}
 	}
 
@@ -418,12 +431,7 @@ public class UserManager : MonoBehaviour
 			int missing = missionStartAmounts[i] - selectedArrows[i].amount;
 			selectedArrows[i].amount += missing;
 			GetArrowAmount(selectedArrows[i].arrow).amount += missing;
-
-			LevelSettings.instance.guiManager.UpdateArrowAmount(i, selectedArrows[i].amount);
-			if (i <= slotAmounts.Length)
-			{
-				PersistentDataObject.instance.SetInt(slotAmounts[i - 1], selectedArrows[i].amount);
-			}
+			ShowSlotAmount(i);
 		}
 
 		GameManager.instance.UpdateGameInfo();

@@ -43,8 +43,19 @@ namespace DG.Tweening
 		{
 			foreach (Tween tween in DOTween.tweens.ToArray())
 			{
-				if (tween.active && tween.playing)
+				if (!tween.active || !tween.playing)
+					continue;
+				// Like DOTween's safe mode: a tween whose update or callback throws is logged and
+				// killed, and the other tweens go on.
+				try
+				{
 					tween.Advance(tween.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+				}
+				catch (Exception e)
+				{
+					tween.active = false;
+					Debug.LogException(e);
+				}
 			}
 			DOTween.tweens.RemoveAll(tween => !tween.active);
 		}

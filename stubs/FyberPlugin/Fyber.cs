@@ -33,12 +33,6 @@ namespace FyberPlugin
 
 	public class Settings
 	{
-		public readonly string appId;
-
-		internal Settings(string appId)
-		{
-			this.appId = appId;
-		}
 	}
 
 	public class Fyber
@@ -60,7 +54,7 @@ namespace FyberPlugin
 		public Settings Start()
 		{
 			Debug.Log("Fyber SDK started for app " + appId);
-			return new Settings(appId);
+			return new Settings();
 		}
 	}
 
