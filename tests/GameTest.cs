@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using DeltaDNA;
+using FyberPlugin;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: each test has its own save file and starts the game with the example's
+/// builders, as `dotnet run --project example` does.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string prefs = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".json");
+
+	protected GameTest()
+	{
+		EngineHost.Quiet = true;
+		DDNA.Recorded.Clear();
+		UM_InAppPurchaseManager.TestAnswerPaid = false;
+		FyberTestControl.NextAnswer = FyberTestAnswer.Video;
+	}
+
+	public void Dispose()
+	{
+		UM_InAppPurchaseManager.TestAnswerPaid = false;
+		File.Delete(prefs);
+	}
+
+	/// <summary>Launches at the title screen.</summary>
+	protected void StartTitle() => Scenes.Start(prefs);
+
+	/// <summary>Touches the title once it takes touches and steps until the next scene is up and the loading screen is gone.</summary>
+	protected void PassTitle()
+	{
+		EngineHost.StepSeconds(2.5f);
+		EngineHost.SetTouches(new Touch { phase = TouchPhase.Began });
+		Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveScene != Scenes.Title, 3600));
+		EngineHost.StepSeconds(1.5f);
+	}
+
+	/// <summary>A player past the tutorial, in the main menu with the map.</summary>
+	protected void StartMenu()
+	{
+		EngineHost.Reset(prefs);
+		PlayerPrefsX.SetBool("TUTORIAL", true);
+		StartTitle();
+		PassTitle();
+		Assert.Equal(Scenes.Menu, EngineHost.ActiveScene);
+	}
+
+	/// <summary>A new player, in the tutorial battle.</summary>
+	protected void StartTutorialLevel()
+	{
+		StartTitle();
+		PassTitle();
+		Assert.Equal(Scenes.Level, EngineHost.ActiveScene);
+	}
+
+	protected static GameObject Find(string path) => GameObject.Find(path);
+
+	protected static void Click(Button b) => b.onClick.Invoke();
+
+	/// <summary>The names of the analytics events recorded so far.</summary>
+	protected static string[] Events() => DDNA.Recorded.Select(e => e.Name).ToArray();
+}
