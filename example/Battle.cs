@@ -25,6 +25,8 @@ public static partial class Scenes
 	{
 		gui.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 		Add<Image>(gui.victory);
+		// The pause board waits above the screen and drops to the middle.
+		gui.pauseUpPos.position = new Vector3(0f, Screen.height, 0f);
 
 		BuildPanel(gui.buildTowerDown, true);
 		BuildPanel(gui.buildTowerUp, true);
@@ -43,7 +45,12 @@ public static partial class Scenes
 		}
 
 		Button(gui.pause.transform, "ResumeButton", gui.PauseUnpauseGame);
-		Button(gui.pause.transform, "AbandonButton", gui.AbandonGame);
+		// Abandoning from the pause board lifts the pause first, as the board's menu button does.
+		Button(gui.pause.transform, "AbandonButton", () =>
+		{
+			GameManager.instance.DoPause();
+			gui.AbandonGame();
+		});
 		Button(gui.sureStartBattlePanel.transform, "ConfirmButton", gui.ConfirmStartBattle);
 		Button(gui.sureStartBattlePanel.transform, "CancelButton", gui.CancelStartBattle);
 

@@ -15,6 +15,7 @@ public static partial class Scenes
 	static void MenuCanvas(GUIManagerMenu menu)
 	{
 		Map(menu);
+		Transitions(menu);
 
 		Add<Image>(menu.adsBlocker);
 		Fader(menu.fadeBlack);
@@ -31,6 +32,7 @@ public static partial class Scenes
 
 		ChestPanel chest = Wiring.Add<ChestPanel>(menu.chestPanel, 3, "chestPrefab");
 		chest.chestPrefab = Child<ChestModel>(chest, "Chest");
+		chest.chestPrefab.chains = new[] { Child<MeshRenderer>(chest.chestPrefab, "Chain1"), Child<MeshRenderer>(chest.chestPrefab, "Chain2") };
 		Hide(chest.chestPrefab);
 		foreach (GachaManager.CHEST_TYPES type in Enum.GetValues(typeof(GachaManager.CHEST_TYPES)))
 			chest.looks.Add(new ChestPanel.ChestLook { type = type, chains = new Material((Shader)null) { name = "Chains_" + type } });
@@ -69,6 +71,36 @@ public static partial class Scenes
 			menu.shopPanelBlocker, menu.questPanelBlocker, menu.levelSelectedPanelBlocker, menu.equipmentPanelBlocker,
 			menu.levelUnlockPanelBlocker, menu.playerInfoPanel, menu.canUpgradeIcon);
 		Hide(menu.chestBackground, menu.noConnection);
+	}
+
+	/// <summary>
+	/// Where the panels and the map's side UI rest on screen and where they wait off screen (the
+	/// panels above or below, by the device's form, the side UI beyond its own edge), with the side
+	/// UI, the info bar and the level bar's background at rest.
+	/// </summary>
+	static void Transitions(GUIManagerMenu menu)
+	{
+		menu.upPosIphone.localPosition = new Vector3(0f, 1080f, 0f);
+		menu.downPosIphone.localPosition = new Vector3(0f, -1080f, 0f);
+		menu.upPosIpad.localPosition = new Vector3(0f, 1440f, 0f);
+		menu.downPosIpad.localPosition = new Vector3(0f, -1440f, 0f);
+		menu.playerPos.localPosition = new Vector3(-700f, 460f, 0f);
+		menu.playerUpPos.localPosition = new Vector3(-700f, 700f, 0f);
+		menu.playerInfoPos.localPosition = new Vector3(300f, 460f, 0f);
+		menu.playerInfoUpPos.localPosition = new Vector3(300f, 700f, 0f);
+		menu.leftPanelPos.localPosition = new Vector3(-860f, 0f, 0f);
+		menu.leftPanelLeftPos.localPosition = new Vector3(-1100f, 0f, 0f);
+		menu.chestPos.localPosition = new Vector3(860f, -380f, 0f);
+		menu.chestRightPos.localPosition = new Vector3(1100f, -380f, 0f);
+		menu.settingsPos.localPosition = new Vector3(860f, 460f, 0f);
+		menu.settingsUpPos.localPosition = new Vector3(860f, 700f, 0f);
+
+		menu.playerUI.transform.position = menu.playerPos.position;
+		menu.playerInfoPanel.transform.position = menu.playerInfoPos.position;
+		menu.leftUI.transform.position = menu.leftPanelPos.position;
+		menu.chestUI.transform.position = menu.chestPos.position;
+		menu.settingsUI.transform.position = menu.settingsPos.position;
+		menu.levelBack.rectTransform.sizeDelta = new Vector2(209f, 30f);
 	}
 
 	/// <summary>
@@ -162,6 +194,18 @@ public static partial class Scenes
 		panel.anim.AddClip(new AnimationClip { name = "ShowBow", length = 1f }, "ShowBow");
 		panel.anim.AddClip(new AnimationClip { name = "Idle", length = 2f, wrapMode = WrapMode.Loop }, "Idle");
 
+		// Where each part rests on screen and where it waits off screen for ShowUI to slide it in;
+		// HideUI drops the archer below the screen.
+		panel.quiverPos.localPosition = new Vector3(-600f, -100f, 0f);
+		panel.quiverLeftPos.localPosition = new Vector3(-1400f, -100f, 0f);
+		panel.backPos.localPosition = new Vector3(-850f, 450f, 0f);
+		panel.backLeftPos.localPosition = new Vector3(-1200f, 450f, 0f);
+		panel.goToBattlePos.localPosition = new Vector3(750f, -420f, 0f);
+		panel.goToBattleRightPos.localPosition = new Vector3(1300f, -420f, 0f);
+		panel.inventoryPos.localPosition = new Vector3(450f, 50f, 0f);
+		panel.inventoryUpPos.localPosition = new Vector3(450f, 1100f, 0f);
+		panel.playerDownPos.localPosition = new Vector3(0f, -900f, 0f);
+
 		Click(panel.backButton, menu.CloseEquipmentPanel);
 	}
 
@@ -249,7 +293,10 @@ public static partial class Scenes
 			}
 			else
 			{
-				panel.buttons.Add(Button(row, "ClaimButton", () => QuestManager.instance.ClaimReward(quest)));
+				Button claim = Button(row, "ClaimButton", () => QuestManager.instance.ClaimReward(quest));
+				// A claimed row is no longer refreshed, so its button turns itself off once pressed.
+				claim.onClick.AddListener(() => claim.interactable = false);
+				panel.buttons.Add(claim);
 				Button(row, "ChangeButton", () => QuestManager.instance.ChangeQuest(quest));
 			}
 		}

@@ -188,7 +188,10 @@ public static partial class Scenes
 	// ------------------------------------------------------------------ enemies and stages
 
 	// The 15 enemy kinds: the controller and animation controller of each prefab and the element
-	// it is weak to. The assassin throws like the Gaul it borrows its attack clip from.
+	// it is weak to. The assassin throws like the Gaul it borrows its attack clip from. A kind
+	// with no animation controller of its own borrows the Gaul's, whose states serve any walker
+	// (one never sent to a THROW waypoint never throws); the base class plays nothing, so its
+	// dying would never end.
 	static readonly (ELEMENT_TYPE type, Type controller, Type animation, Damage.DAMAGE_TYPE weakness)[] EnemyKinds =
 	{
 		(ASESINO, typeof(GaloController), typeof(AsesinoAnimationController), Damage.DAMAGE_TYPE.FIRE),
@@ -199,17 +202,19 @@ public static partial class Scenes
 		(GALO, typeof(GaloController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.POISON),
 		(GLADIADOR_MEDIANO, typeof(GladiadorMedianoController), typeof(GladiadorMedianoAnimationController), Damage.DAMAGE_TYPE.STUN),
 		(GLADIADOR_PESADO, typeof(GladiadorPesadoController), typeof(GladiadorPesadoAnimationController), Damage.DAMAGE_TYPE.EXPLOSIVE),
-		(GUERRERO_CELTA, typeof(GuerreroCeltaController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.FIRE),
-		(HEREJE, typeof(HerejeController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.ICE),
-		(LEGIONARIO, typeof(LegionarioController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.ELECTRIC),
-		(MEDIEVAL, typeof(MedievalController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.FIRE),
-		(SAMURAI, typeof(SamuraiController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.POISON),
-		(VIKINGO, typeof(VikingoController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.ICE),
-		(VIKINGO_GRANDE, typeof(VikingoGrandeController), typeof(EnemyAnimationController), Damage.DAMAGE_TYPE.EXPLOSIVE),
+		(GUERRERO_CELTA, typeof(GuerreroCeltaController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.FIRE),
+		(HEREJE, typeof(HerejeController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.ICE),
+		(LEGIONARIO, typeof(LegionarioController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.ELECTRIC),
+		(MEDIEVAL, typeof(MedievalController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.FIRE),
+		(SAMURAI, typeof(SamuraiController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.POISON),
+		(VIKINGO, typeof(VikingoController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.ICE),
+		(VIKINGO_GRANDE, typeof(VikingoGrandeController), typeof(GaloAnimationController), Damage.DAMAGE_TYPE.EXPLOSIVE),
 	};
 
-	// The kinds whose controllers walk their path to the end, which the levels send.
-	static readonly ELEMENT_TYPE[] Walkers = { ESCUDERO, GUERRERO_CELTA, MEDIEVAL, VIKINGO_GRANDE, HEREJE, GALO, BRUJO, GLADIADOR_MEDIANO, ASESINO, GLADIADOR_PESADO };
+	// The kinds whose controllers walk their path to the end and whose dying ends, which the
+	// levels send (the warlock walks, but his animation controller plays nothing, so he never
+	// finishes dying).
+	static readonly ELEMENT_TYPE[] Walkers = { ESCUDERO, GUERRERO_CELTA, MEDIEVAL, VIKINGO_GRANDE, HEREJE, GALO, GLADIADOR_MEDIANO, ASESINO, GLADIADOR_PESADO };
 
 	static EnemyController[] enemyPrefabs;
 
@@ -242,13 +247,21 @@ public static partial class Scenes
 		for (int i = 0; i < 20; i++)
 			enemy.healthLevel[i] = 30 + 15 * i;
 		enemy.deadSounds = new[] { new AudioClip { name = "Dead_" + type } };
+		enemy.normalMaterial = new Material((Shader)null) { name = "Normal_" + type };
+		enemy.poisonMaterial = new Material((Shader)null) { name = "Poison_" + type };
+		enemy.iceMaterial = new Material((Shader)null) { name = "Ice_" + type };
 		enemy.headShot.AddComponent<Collider>();
+		// The hit layers: the body takes normal hits, the head critical ones, a shield shield hits.
+		go.layer = LayerMask.NameToLayer("HitNormal");
+		enemy.headShot.layer = LayerMask.NameToLayer("HitCritical");
 		Hide(enemy.healthBar);
 
+		// A thrown object flies for 2.5 s: the throw lesson, which freezes the game 2 s after the
+		// throw, finds it still on its way.
 		if (enemy is GaloController galo)
-			Add<ThrowableObject>(galo.throwable);
+			Add<ThrowableObject>(galo.throwable).GetComponent<ParabolicMove>().moveSpeed = 0.4f;
 		else if (enemy is GladiadorMedianoController gladiador)
-			Add<ThrowableObject>(gladiador.throwable);
+			Add<ThrowableObject>(gladiador.throwable).GetComponent<ParabolicMove>().moveSpeed = 0.4f;
 		else if (enemy is HerejeController hereje)
 		{
 			hereje.explosionDamageLevel = new int[20];
@@ -259,6 +272,7 @@ public static partial class Scenes
 		{
 			medieval.shieldHealth = 30;
 			medieval.visorHealth = 20;
+			medieval.shieldCollider.gameObject.layer = LayerMask.NameToLayer("HitShield");
 		}
 		else if (enemy is GladiadorPesadoController pesado)
 			pesado.visorHealth = 20;
@@ -401,18 +415,20 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The quest prefabs QuestManager picks from, one of each kind, with a target and rewards for
-	/// every player level.
+	/// every player level. The bow quest's item is set on its prefab: kills with the first bow.
 	/// </summary>
 	static void SetQuests(QuestManager manager)
 	{
 		manager.allQuests.chestReward = GachaManager.CHEST_TYPES.WOODEN_CHEST;
 		manager.quests.Add(QuestPrefab<Quest>(QuestManager.QUEST_TYPES.ARROWS, 10));
-		manager.quests.Add(QuestPrefab<ItemQuest>(QuestManager.QUEST_TYPES.BOWS, 15));
+		ItemQuest bowQuest = QuestPrefab<ItemQuest>(QuestManager.QUEST_TYPES.BOWS, 15);
+		bowQuest.itemType = BOW_BONE;
+		manager.quests.Add(bowQuest);
 		manager.quests.Add(QuestPrefab<BracersQuest>(QuestManager.QUEST_TYPES.BRACERS, 3));
 		manager.quests.Add(QuestPrefab<TowersQuest>(QuestManager.QUEST_TYPES.TOWERS, 10));
 	}
 
-	static Quest QuestPrefab<T>(QuestManager.QUEST_TYPES type, int target) where T : Quest
+	static T QuestPrefab<T>(QuestManager.QUEST_TYPES type, int target) where T : Quest
 	{
 		T quest = Prefab<T>("Quest_" + typeof(T).Name);
 		quest.questType = type;
@@ -427,8 +443,8 @@ public static partial class Scenes
 	/// The tutorial: its battle (three waves, started at steps 3, 13 and 14: the shield-bearer and
 	/// the knight, then two bigger enemies, then two more), its rewards (the fire arrows, bow and
 	/// bracer the equipment steps pick), the blockers and the hand that points at each step's
-	/// control (a slot for each step from STEP0 to COMPLETED: a delayed hand reads the step when it
-	/// shows, which can be COMPLETED by then).
+	/// control (a place of its own for each step from STEP0 to COMPLETED: a delayed hand reads the
+	/// step when it shows, which can be COMPLETED by then).
 	/// </summary>
 	static void SetTutorial(TutorialManager tutorial)
 	{
@@ -455,7 +471,9 @@ public static partial class Scenes
 		for (int i = 0; i < slots; i++)
 		{
 			tutorial.handPositionsPhone[i] = Child(tutorial, "HandPhone" + (i + 1)).transform;
+			tutorial.handPositionsPhone[i].localPosition = new Vector3(-900f + 40f * i, -300f, 0f);
 			tutorial.handPositionsIpad[i] = Child(tutorial, "HandIpad" + (i + 1)).transform;
+			tutorial.handPositionsIpad[i].localPosition = new Vector3(-900f + 40f * i, -500f, 0f);
 		}
 
 		foreach (System.Reflection.FieldInfo f in typeof(TutorialManager).GetFields())

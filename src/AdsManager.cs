@@ -173,6 +173,8 @@ public class AdsManager : MonoBehaviour
         // which reward and analytics name apply. A second request before the first resolves
         // overwrites it.
         adType = type;
+        // A new request starts uncancelled: a timeout that saw no video must not drop this one.
+        cancelVideo = false;
 
         // Completion notification is turned off, so the result is read only from the AdFinished
         // handlers.

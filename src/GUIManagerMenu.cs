@@ -358,6 +358,8 @@ public class GUIManagerMenu : MonoBehaviour
             mainBlockerPanel.SetActive(false);
         });
 
+        // The info bar closed when the book opened slides back with the side UI.
+        OpenPlayerInfoPanel();
         ShowMainPanelUI();
     }
 
@@ -431,6 +433,9 @@ public class GUIManagerMenu : MonoBehaviour
 
     public void OpenQuestsPanel()
     {
+        // Progress made in battle is shown, since the rows are otherwise refreshed only when a
+        // quest completes or changes.
+        questPanelScript.UpdateInfo();
         OpenPlayerInfoPanel();
 
         questPanel.transform.position = downPos.position;
@@ -780,7 +785,6 @@ public class GUIManagerMenu : MonoBehaviour
             AnalyticsManager.instance.FtueStepEvent(false, false, false);
         }
 
-        ResetPanels();
         // A copy is shown, because the loading screen destroys itself once the scene is loaded.
         Instantiate(loadingScreen).gameObject.SetActive(true);
     }

@@ -127,8 +127,8 @@ public class ParabolicMove : MonoBehaviour {
 				
 		while(moveInterpolator.NotEnded){
 			// Progress grows by moveSpeed per second. With 1.5 it reaches 1 after about 0.67
-			// seconds.
-			currentPerc += moveSpeed * Time.deltaTime;
+			// seconds, and stops there, so the last frame lands on the end point.
+			currentPerc = Mathf.Clamp01(currentPerc + moveSpeed * Time.deltaTime);
 			
 			currentPos = moveInterpolator.UpdateClampedPerc(Time.deltaTime);
 			

@@ -93,6 +93,13 @@ public class UserManager : MonoBehaviour
 				LoadUser(GameManager.instance.GetUserInfo());
 			}
 
+			// The scene's quiver is the tutorial battle's. Once the tutorial is done, the quiver is
+			// not saved: the equipment room fills it from the basic arrow before each battle.
+			if (GameManager.instance.tutorialDone)
+			{
+				selectedArrows.Clear();
+			}
+
 			missionStartAmounts = new List<int>();
 
 			PersistentDataObject.instance.SetInt(INT_PARAMS.resourceBalanceGold, gold);

@@ -67,4 +67,17 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>The names of the analytics events recorded so far.</summary>
 	protected static string[] Events() => DDNA.Recorded.Select(e => e.Name).ToArray();
+
+	/// <summary>A player past the tutorial, in the battle of the map's first level (easy), as the menu's buttons start it.</summary>
+	protected void StartFirstLevel()
+	{
+		StartMenu();
+		Click(LevelManager.instance.levels[0].lvlButton.notCompletedButton);
+		EngineHost.StepSeconds(1f);
+		Click(GUIManagerMenu.instance.levelSelectedPanelScript.playButton);
+		EngineHost.StepSeconds(2f);
+		Click(GUIManagerMenu.instance.equipmentPanelScript.goToBattleButton);
+		Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveScene == Scenes.Level, 3600));
+		EngineHost.StepSeconds(2f);
+	}
 }

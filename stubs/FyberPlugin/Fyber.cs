@@ -23,7 +23,8 @@ namespace FyberPlugin
 		Video,            // a video is served, plays and closes finished (OK, "CLOSE_FINISHED")
 		NoFill,           // AdNotAvailable
 		RequestFail,      // RequestFail with RequestError.Description "No internet connection"
-		InterruptedVideo  // a video is served but closed before the end (OK, "CLOSE_ABORTED")
+		InterruptedVideo, // a video is served but closed before the end (OK, "CLOSE_ABORTED")
+		LateVideo         // a video is served as Video, but only 15 s (unscaled) after the request
 	}
 
 	public static class FyberTestControl
@@ -128,7 +129,7 @@ namespace FyberPlugin
 						FyberCallback.RaiseAdAvailable(new Ad(AdFormat.REWARDED_VIDEO, answer == FyberTestAnswer.InterruptedVideo, notifyUserOnCompletion));
 						break;
 				}
-			});
+			}, answer == FyberTestAnswer.LateVideo ? 15f : 0f);
 		}
 	}
 
@@ -189,14 +190,14 @@ namespace FyberPlugin
 		public string Description { get; }
 	}
 
-	// Runs the SDK's answers on later frames, from a hidden object kept across scene loads
-	// (made again when the engine has been reset).
+	// Runs the SDK's answers on later frames (not before delay unscaled seconds have passed),
+	// from a hidden object kept across scene loads (made again when the engine has been reset).
 	class FyberRunner : MonoBehaviour
 	{
 		static FyberRunner runner;
-		List<Action> pending = new List<Action>();
+		List<(float wait, Action action)> pending = new List<(float wait, Action action)>();
 
-		internal static void Later(Action action)
+		internal static void Later(Action action, float delay = 0f)
 		{
 			if (runner == null)
 			{
@@ -204,15 +205,20 @@ namespace FyberPlugin
 				DontDestroyOnLoad(go);
 				runner = go.AddComponent<FyberRunner>();
 			}
-			runner.pending.Add(action);
+			runner.pending.Add((delay, action));
 		}
 
 		void Update()
 		{
-			List<Action> due = pending;
-			pending = new List<Action>();
-			foreach (Action action in due)
-				action();
+			List<(float wait, Action action)> all = pending;
+			pending = new List<(float wait, Action action)>();
+			foreach (var p in all)
+			{
+				if (p.wait <= 0f)
+					p.action();
+				else
+					pending.Add((p.wait - Time.unscaledDeltaTime, p.action));
+			}
 		}
 	}
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
 		public static string Version = "1.0";
 		public static bool Quiet;
 		public static List<string> Log { get; } = new List<string>();
+		public static List<(Vector3 from, Vector3 to, Color color)> GizmoLines { get; } = new List<(Vector3, Vector3, Color)>();
 		public static string ActiveScene { get; private set; }
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -50,6 +51,7 @@ namespace UnityEngine
 			AudioListener.pause = false;
 			Random.InitState(Environment.TickCount);
 			Log.Clear();
+			GizmoLines.Clear();
 			PlayerPrefs.Open(prefsPath ?? Path.GetTempFileName());
 		}
 

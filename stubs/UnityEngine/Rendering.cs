@@ -54,6 +54,7 @@ namespace UnityEngine
 
 		public bool useWorldSpace = true;
 		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public Vector3 GetPosition(int index) => positions[index];
 	}
 
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
@@ -110,10 +111,10 @@ namespace UnityEngine
 		}
 	}
 
-	// Editor-only drawing: nothing to draw at run time.
+	// Editor-only drawing: nothing is drawn, the lines are kept in EngineHost.GizmoLines.
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawLine(Vector3 from, Vector3 to) => EngineHost.GizmoLines.Add((from, to, color));
 	}
 }
