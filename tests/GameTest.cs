@@ -80,4 +80,26 @@ public abstract class GameTest : IDisposable
 		Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveScene == Scenes.Level, 3600));
 		EngineHost.StepSeconds(2f);
 	}
+
+	protected static GUIManager Gui => LevelSettings.instance.guiManager;
+	protected static StageInfo Stage => LevelSettings.instance.stageInfo;
+
+	/// <summary>Waits for the start-battle button and starts the wave with it.</summary>
+	protected static void StartBattle()
+	{
+		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
+		Click(Gui.startBattleButton);
+	}
+
+	/// <summary>Kills each enemy of the wave with an arrow hit as it comes out, until the wave is over.</summary>
+	protected static void KillWave(Damage.DAMAGE_TYPE type = Damage.DAMAGE_TYPE.NORMAL)
+	{
+		int wave = Stage.currentWave;
+		Assert.True(EngineHost.StepUntil(() =>
+		{
+			foreach (EnemyController e in Stage.enemies.Where(e => e.gameObject.activeSelf && !e.IsDead()).ToArray())
+				e.GetDamageNormal(new Damage { damage = 1000, damageType = type, originDamage = Damage.ORIGIN_DAMAGE.ARROW });
+			return Stage.currentWave > wave;
+		}, 3600));
+	}
 }

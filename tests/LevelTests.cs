@@ -13,8 +13,6 @@ using Xunit;
 /// </summary>
 public class LevelTests : GameTest
 {
-	static GUIManager Gui => LevelSettings.instance.guiManager;
-	static StageInfo Stage => LevelSettings.instance.stageInfo;
 
 	/// <summary>
 	/// Level 1 on easy from the map, with what the equipment room sets up done in the room before
@@ -36,25 +34,6 @@ public class LevelTests : GameTest
 
 	/// <summary>Level 1 with the electric arrows (x5) loaded in the quiver's second slot.</summary>
 	void StartFirstLevelWithArrows() => StartFirstLevelEquipped(room => Click(room.arrowsButtons[1]));
-
-	/// <summary>Waits for the start-battle button and starts the wave with it.</summary>
-	static void StartBattle()
-	{
-		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
-		Click(Gui.startBattleButton);
-	}
-
-	/// <summary>Kills each enemy of the wave with a shot as it comes out, until the wave is over.</summary>
-	static void KillWave()
-	{
-		int wave = Stage.currentWave;
-		Assert.True(EngineHost.StepUntil(() =>
-		{
-			foreach (EnemyController e in Stage.enemies.Where(e => e.gameObject.activeSelf && !e.IsDead()).ToArray())
-				e.GetDamageNormal(new Damage { damage = 1000, damageType = Damage.DAMAGE_TYPE.NORMAL, originDamage = Damage.ORIGIN_DAMAGE.ARROW });
-			return Stage.currentWave > wave;
-		}, 3600));
-	}
 
 	static int Count(string ev) => Events().Count(e => e == ev);
 

@@ -17,8 +17,6 @@ using static TutorialManager.TUTORIAL_STEPS;
 public class TutorialTests : GameTest
 {
 	static TutorialManager Tut => TutorialManager.instance;
-	static GUIManager Gui => LevelSettings.instance.guiManager;
-	static StageInfo Stage => LevelSettings.instance.stageInfo;
 	static GUIManagerMenu Menu => GUIManagerMenu.instance;
 
 	static readonly string[] Gameplay = { "blocker", "quiverBlocker", "bracerBlocker", "pauseBlocker", "startGameBlocker" };
@@ -53,23 +51,6 @@ public class TutorialTests : GameTest
 
 	static void Hit(EnemyController e, int damage = 1, Damage.DAMAGE_TYPE type = Damage.DAMAGE_TYPE.NORMAL) =>
 		e.GetDamageNormal(new Damage { damage = damage, damageType = type, originDamage = Damage.ORIGIN_DAMAGE.ARROW });
-
-	static void StartBattle()
-	{
-		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
-		Click(Gui.startBattleButton);
-	}
-
-	static void KillWave()
-	{
-		int wave = Stage.currentWave;
-		Assert.True(EngineHost.StepUntil(() =>
-		{
-			foreach (EnemyController e in Stage.enemies.Where(e => e.gameObject.activeSelf && !e.IsDead()).ToArray())
-				Hit(e, 1000, Damage.DAMAGE_TYPE.EXPLOSIVE);
-			return Stage.currentWave > wave;
-		}, 3600));
-	}
 
 	/// <summary>A new player back in the menu with the tutorial battle's chest up, the battle won at its last step.</summary>
 	void ToTheTutorialChest()
@@ -163,7 +144,7 @@ public class TutorialTests : GameTest
 		// The first wave's lesson (above) ends at step 10.
 		Tut.currentStep = STEP10;
 		StartBattle();
-		KillWave();
+		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
 
 		// The second wave's banner leaving moves on; the lesson texts lead to its battle.
 		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
@@ -178,12 +159,12 @@ public class TutorialTests : GameTest
 		Assert.Equal((STEP14, "PulsaStartBattle_2"), (Tut.currentStep, LastFtue()));
 		Assert.Equal(Except(Gameplay.Append("destructBlocker").ToArray(), "quiverBlocker", "startGameBlocker"), Covered());
 		Assert.False(Tut.hand.activeSelf);
-		KillWave();
+		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
 
 		// The third battle is only recorded.
 		StartBattle();
 		Assert.Equal((STEP14, "PulsaStartBattle_3"), (Tut.currentStep, LastFtue()));
-		KillWave();
+		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
 
 		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP15, 600));
 		Assert.True(Gui.victory.activeSelf);
