@@ -9,8 +9,12 @@ public static partial class Scenes
 {
 	static void BattleSettings(LevelSettings settings)
 	{
-		settings.gameCamera.transform.position = new Vector3(0f, 3f, -2f);
+		// The camera looks down on the field at 45 degrees, from the archer's end to the spawn points.
+		settings.gameCamera.transform.position = new Vector3(0f, 16f, -2f);
+		settings.gameCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+		settings.gameCamera.orthographicSize = 13f;
 		settings.gameCamera.tag = "MainCamera";
+		settings.goldChest.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
 		settings.fxManager.prefabs = effects;
 		Hide(settings.messageManager.damagePrefab, settings.goldChest);
 		BattleGui(settings.guiManager);

@@ -226,7 +226,9 @@ public static partial class Scenes
 	static EnemyController Enemy(ELEMENT_TYPE type, Type controllerType, Type animationType, Damage.DAMAGE_TYPE weakness)
 	{
 		GameObject go = Wiring.Child(prefabs, "Enemy_" + type);
-		go.AddComponent<Collider>();
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0f, 1f, 0f);
+		body.size = new Vector3(1f, 2f, 1f);
 		GameObject model = Wiring.Child(go.transform, "Model");
 		Animation anim = model.AddComponent<Animation>();
 
@@ -250,18 +252,19 @@ public static partial class Scenes
 		enemy.normalMaterial = new Material((Shader)null) { name = "Normal_" + type };
 		enemy.poisonMaterial = new Material((Shader)null) { name = "Poison_" + type };
 		enemy.iceMaterial = new Material((Shader)null) { name = "Ice_" + type };
-		enemy.headShot.AddComponent<Collider>();
+		enemy.headShot.transform.localPosition = new Vector3(0f, 2.3f, 0f);
+		enemy.headShot.AddComponent<SphereCollider>().radius = 0.3f;
 		// The hit layers: the body takes normal hits, the head critical ones, a shield shield hits.
 		go.layer = LayerMask.NameToLayer("HitNormal");
 		enemy.headShot.layer = LayerMask.NameToLayer("HitCritical");
 		Hide(enemy.healthBar);
 
 		// A thrown object flies for 2.5 s: the throw lesson, which freezes the game 2 s after the
-		// throw, finds it still on its way.
+		// throw, finds it still on its way. The archer can shoot it down.
 		if (enemy is GaloController galo)
-			Add<ThrowableObject>(galo.throwable).GetComponent<ParabolicMove>().moveSpeed = 0.4f;
+			Throwable(galo.throwable);
 		else if (enemy is GladiadorMedianoController gladiador)
-			Add<ThrowableObject>(gladiador.throwable).GetComponent<ParabolicMove>().moveSpeed = 0.4f;
+			Throwable(gladiador.throwable);
 		else if (enemy is HerejeController hereje)
 		{
 			hereje.explosionDamageLevel = new int[20];
@@ -272,12 +275,25 @@ public static partial class Scenes
 		{
 			medieval.shieldHealth = 30;
 			medieval.visorHealth = 20;
-			medieval.shieldCollider.gameObject.layer = LayerMask.NameToLayer("HitShield");
+			// The shield stands around the body's middle, so it is met before the body; it goes
+			// with the shield's whole part when that breaks off.
+			BoxCollider shield = medieval.shieldEjectScript.wholePart.AddComponent<BoxCollider>();
+			shield.center = new Vector3(0f, 1f, 0f);
+			shield.size = new Vector3(1.4f, 1.4f, 1.4f);
+			medieval.shieldCollider = shield;
+			shield.gameObject.layer = LayerMask.NameToLayer("HitShield");
 		}
 		else if (enemy is GladiadorPesadoController pesado)
 			pesado.visorHealth = 20;
 
 		return enemy;
+	}
+
+	static void Throwable(GameObject go)
+	{
+		Add<ThrowableObject>(go).GetComponent<ParabolicMove>().moveSpeed = 0.4f;
+		go.AddComponent<SphereCollider>();
+		go.layer = LayerMask.NameToLayer("HitNormal");
 	}
 
 	static void MakeEnemies()
@@ -305,7 +321,8 @@ public static partial class Scenes
 	/// A stage prefab: the wave director with two paths from the far end of the field to the
 	/// archer (each a spawn point, a waypoint halfway and the finish where the enemies reach him)
 	/// and the enemy prefabs. The tutorial's halfway waypoint holds its first enemies while the
-	/// lesson about them runs (TUTORIAL_FROZEN); the levels' is walked through.
+	/// lesson about them runs (TUTORIAL_FROZEN); in the first world's levels it is walked through,
+	/// in the later worlds' the throwers throw there (THROW) and the others walk on.
 	/// </summary>
 	static GameObject Stage(string name, int waves, ENEMY_STATE halfway)
 	{
@@ -347,7 +364,7 @@ public static partial class Scenes
 			b.type = i < 4 ? BASE_TYPE.TOWER : BASE_TYPE.STRATEGIC;
 			b.panelUp = i % 2 == 1;
 			b.transform.position = new Vector3(i % 2 == 0 ? -2.5f : 2.5f, 0f, 6f + 4f * (i / 2));
-			b.gameObject.AddComponent<Collider>();
+			b.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
 		}
 		return go;
 	}
@@ -368,7 +385,7 @@ public static partial class Scenes
 		GameObject[] stages = new GameObject[3], scenarios = new GameObject[3], bases = new GameObject[3];
 		for (int w = 0; w < 3; w++)
 		{
-			stages[w] = Stage("Stage_World" + (w + 1), 3, ENEMY_STATE.MOVING);
+			stages[w] = Stage("Stage_World" + (w + 1), 3, w == 0 ? ENEMY_STATE.MOVING : ENEMY_STATE.THROW);
 			scenarios[w] = Wiring.Child(prefabs, "Scenario_World" + (w + 1));
 			bases[w] = Bases("Bases_World" + (w + 1));
 		}

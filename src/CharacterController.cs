@@ -60,6 +60,101 @@ public class CharacterController : MonoBehaviour
 				TutorialManager.instance.StartStepBracer(TutorialManager.TUTORIAL_STEPS.BRACER_STEP0);
 			}
 		}
+
+		// In the action phase each touch that begins is a shot at the touched point.
+		if (!dead && !GameManager.instance.isPaused && !LevelSettings.instance.stageInfo.IsConstruction())
+		{
+			foreach (Touch touch in Input.touches)
+			{
+				if (touch.phase == TouchPhase.Began)
+				{
+					Shoot(touch.position);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Fires an arrow of the slot in hand at once at what is under the screen point: a thrown
+	/// object falls, an enemy takes the arrow's damage through the call its hit layer names, and
+	/// a shot that meets nothing is a lost arrow. An empty slot fires nothing.
+	/// </summary>
+	void Shoot(Vector2 point)
+	{
+		UserManager.ArrowAmount slot = UserManager.instance.selectedArrows[currentArrow];
+		if (currentArrow > 0 && slot.amount <= 0)
+		{
+			return;
+		}
+		UserManager.instance.UseArrow(currentArrow);
+		AddOne(INT_PARAMS.missionShots);
+		AddOne(INT_PARAMS.missionWaveShots);
+		if (currentArrow == 0)
+		{
+			AddOne(INT_PARAMS.missionBasicArrows);
+		}
+
+		TutorialManager tutorial = TutorialManager.instance;
+		RaycastHit hit;
+		if (!Physics.Raycast(LevelSettings.instance.gameCamera.ScreenPointToRay(point), out hit, Mathf.Infinity, LayerMask.GetMask("HitNormal", "HitCritical", "HitHalf", "HitShield")))
+		{
+			Utils.Log("Lost arrow");
+			if (tutorial.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.STEP6))
+			{
+				tutorial.FinishStep();
+				tutorial.StartStep(TutorialManager.TUTORIAL_STEPS.STEP7);
+			}
+			return;
+		}
+
+		ThrowableObject thrown = hit.collider.GetComponent<ThrowableObject>();
+		if (thrown != null)
+		{
+			thrown.Fall();
+			return;
+		}
+
+		EnemyController enemy = hit.collider.transform.root.GetComponent<EnemyController>();
+		bool atBarricade = enemy.currentState.Equals(ENEMY_STATE.IN_BARRICADE) || enemy.currentState.Equals(ENEMY_STATE.ATTACK_BARRICADE);
+		Arrow arrow = slot.arrow;
+		int layer = hit.collider.gameObject.layer;
+		if (layer == LayerMask.NameToLayer("HitCritical"))
+		{
+			AddOne(INT_PARAMS.missionSkullshots);
+			enemy.GetDamageCritical(arrow.damage, arrow.type);
+		}
+		else if (layer == LayerMask.NameToLayer("HitShield"))
+		{
+			enemy.GetDamageShield(arrow.damage, arrow.type);
+		}
+		else if (layer == LayerMask.NameToLayer("HitHalf"))
+		{
+			Damage half = new Damage(arrow.damage);
+			half.damage /= 2;
+			enemy.GetDamageNormal(half);
+		}
+		else
+		{
+			enemy.GetDamageNormal(arrow.damage);
+		}
+
+		// The lessons that a hit moves on: the shielded enemy hit, the trampling monster caught and
+		// an enemy held at the barricade shot.
+		if (tutorial.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.STEP5) || tutorial.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.STEP9))
+		{
+			tutorial.FinishStep();
+			tutorial.StartStep(tutorial.currentStep);
+		}
+		else if (atBarricade && (tutorial.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.BARRICADE_STEP1) || tutorial.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.BARRICADE_STEP2)))
+		{
+			tutorial.FinishStepBarricade();
+			tutorial.StartStepBarricade(tutorial.currentStep);
+		}
+	}
+
+	void AddOne(INT_PARAMS param)
+	{
+		PersistentDataObject.instance.SetInt(param, PersistentDataObject.instance.GetInt(param) + 1);
 	}
 
 	public bool IsDead()

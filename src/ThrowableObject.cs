@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// What a throwing enemy throws at the archer. Once released (activated) it flies to him on its
-/// ParabolicMove, whistling; if it gets there the archer falls.
+/// ParabolicMove, whistling; if it gets there the archer falls, unless he shoots it down first.
 /// </summary>
 [RequireComponent(typeof(ParabolicMove))]
 public class ThrowableObject : MonoBehaviour
@@ -31,6 +31,24 @@ public class ThrowableObject : MonoBehaviour
 	void OnDisable()
 	{
 		SoundManager.instance.StopChannel(flyingSoundChannel);
+	}
+
+	/// <summary>
+	/// Shot down by the archer: it drops out of the air and never reaches him. In the throw lesson
+	/// this is the shot the lesson waits for, so the lesson ends and the frozen game goes on.
+	/// </summary>
+	public void Fall()
+	{
+		gameObject.SetActive(false);
+		if (TutorialManager.instance.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.THROW_STEP0))
+		{
+			TutorialManager.instance.FinishStepThrow();
+		}
+		if (TutorialManager.instance.currentStep.Equals(TutorialManager.TUTORIAL_STEPS.THROW_STEP1))
+		{
+			Time.timeScale = 1;
+			TutorialManager.instance.FinishStepThrow();
+		}
 	}
 
 	void OnTargetReached()

@@ -90,6 +90,8 @@ namespace UnityEngine
 					m.started = true;
 					Send(m, "Start");
 				}
+			foreach (Touch t in Input.current)
+				if (t.phase == TouchPhase.Began) MouseDown(t.position);
 			foreach (Behaviour b in snap)
 			{
 				if (b.destroyed || !b.isActiveAndEnabled) continue;
@@ -122,6 +124,15 @@ namespace UnityEngine
 				LoadNow(s);
 			}
 			Input.current = new Touch[0];
+		}
+
+		// A touch that begins is a click: OnMouseDown goes to the scripts of the object whose collider is under it.
+		static void MouseDown(Vector2 at)
+		{
+			Camera cam = Camera.main;
+			if (cam != null && Physics.Raycast(cam.ScreenPointToRay(at), out RaycastHit hit, float.PositiveInfinity, cam.cullingMask & Physics.DefaultRaycastLayers))
+				foreach (Component c in hit.collider.gameObject.comps.ToArray())
+					if (c is MonoBehaviour mb && mb.isOn) Send(mb, "OnMouseDown");
 		}
 
 		static void LoadNow(string name)

@@ -109,6 +109,14 @@ namespace UnityEngine
 			float aspect = (float)Screen.width / Screen.height;
 			return new Vector3(p.x / (2f * orthographicSize * aspect) + 0.5f, p.y / (2f * orthographicSize) + 0.5f, p.z);
 		}
+
+		// The same view backwards: the ray through a screen point goes straight ahead from the camera's plane.
+		public Ray ScreenPointToRay(Vector3 pos)
+		{
+			float aspect = (float)Screen.width / Screen.height;
+			Vector3 p = new Vector3((pos.x / Screen.width - 0.5f) * 2f * orthographicSize * aspect, (pos.y / Screen.height - 0.5f) * 2f * orthographicSize, 0f);
+			return new Ray(transform.position + transform.rotation * p, transform.rotation * Vector3.forward);
+		}
 	}
 
 	// Editor-only drawing: nothing is drawn, the lines are kept in EngineHost.GizmoLines.
