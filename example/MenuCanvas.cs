@@ -176,7 +176,7 @@ public static partial class Scenes
 		{
 			Button slot = Child<Button>(panel.quiverPanel.transform, "QuiverSlot" + (i + 1));
 			Label(slot, "Amount");
-			QuiverButton quiver = Add<QuiverButton>(slot.gameObject);
+			QuiverButton quiver = Wiring.Add<QuiverButton>(slot.gameObject, 3, "arrowButton");
 			quiver.index = i;
 			Click(slot, quiver.OnClickButton);
 			panel.quiverButtons.Add(slot);

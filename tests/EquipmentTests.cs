@@ -156,6 +156,16 @@ public class EquipmentTests : GameTest
 	}
 
 	[Fact]
+	public void EmptySlotAndTheBasicArrowsSlotGiveNothingBack()
+	{
+		StartMenu();
+		OpenRoom();
+		Click(Room.quiverButtons[4]);
+		Click(Room.quiverButtons[0]);
+		Assert.Equal(new[] { ELEMENT_TYPE.ARROW_NORMAL }, Quiver());
+	}
+
+	[Fact]
 	public void SelectingABowSwapsThePreviewAndAReselectedBowStaysDisabled()
 	{
 		StartMenu();
