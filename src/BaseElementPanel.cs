@@ -41,12 +41,16 @@ public class BaseElementPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only what the stage's ectoplasm can pay for can be tapped
+	/// Only what the player has unlocked is offered, and only what the stage's ectoplasm can pay
+	/// for can be tapped
 	/// </summary>
 	void OnEnable()
 	{
 		for (int i = 0; i < options.Length; i++)
+		{
+			options[i].button.gameObject.SetActive(ElementsStore.instance.IsUnlocked(options[i].prefab.GetComponent<ItemInfo>().previewElementType));
 			options[i].button.interactable = options[i].cost <= LevelSettings.instance.stageInfo.ectoplasm;
+		}
 	}
 
 	/// <summary>

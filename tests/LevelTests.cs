@@ -490,4 +490,17 @@ public class LevelTests : GameTest
 		Assert.True(rightTower.tower == null);
 		Assert.Equal(1, Count("torre_destruye"));
 	}
+
+	[Fact]
+	public void BuildPanelsOfferOnlyTheUnlockedElements()
+	{
+		StartFirstLevel();
+		ElementsStore.instance.UnlockElement(ELEMENT_TYPE.TOWER_ICE);
+		foreach (BaseElement b in LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().Where(e => e.panelUp))
+			b.OnMouseDown();
+		Assert.Equal(new[] { true, false, true, false }, Offered(Gui.buildTowerUp).Take(4));
+		Assert.Equal(new[] { true, false }, Offered(Gui.buildStrategicUp));
+	}
+
+	static bool[] Offered(GameObject panel) => panel.GetComponent<BaseElementPanel>().options.Select(o => o.button.gameObject.activeSelf).ToArray();
 }
