@@ -127,7 +127,8 @@ public class ChestPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the next item, or the summary once every item has been shown.
+	/// Shows the next item, or the summary once every item has been shown. The extra item's card
+	/// goes back to the summary already shown, which keeps the extras given.
 	/// </summary>
 	public void NextReward()
 	{
@@ -139,7 +140,10 @@ public class ChestPanel : MonoBehaviour
 		else
 		{
 			rewardCard.SetActive(false);
-			ShowSummary();
+			if (!summaryPanel.activeSelf)
+			{
+				ShowSummary();
+			}
 		}
 	}
 

@@ -317,6 +317,22 @@ public class MenuPanelsTests : GameTest
 	}
 
 	[Fact]
+	public void EachVideoExtraIsGivenOncePerChest()
+	{
+		StartMenu();
+		ChestPanel panel = OpenMapChest();
+		ToSummary(panel);
+		Click(panel.multiplyGoldButton);
+		EngineHost.Step(5);
+		Click(panel.itemExtraButton);
+		EngineHost.Step(5);
+		Click(panel.nextButton);
+		EngineHost.StepSeconds(0.5f);
+		Assert.False(panel.itemExtraButton.gameObject.activeSelf || panel.multiplyGoldButton.gameObject.activeSelf);
+		Assert.Equal((GachaManager.instance.goldReward * 2).ToString(), panel.goldText.text);
+	}
+
+	[Fact]
 	public void InterruptedVideoGivesNothingAndKeepsTheOffer()
 	{
 		StartMenu();
