@@ -167,7 +167,7 @@ public static partial class Scenes
 	{
 		// Every item but the player's first ones can come out of a chest.
 		foreach (KeyValuePair<ELEMENT_TYPE, GameObject> item in items)
-			if (item.Key != ARROW_NORMAL && item.Key != BOW_BONE && item.Key != BRACER_SOFT_LEATHER)
+			if (item.Key != ARROW_NORMAL && item.Key != BOW_BONE && item.Key != BRACER_SOFT_LEATHER && item.Key != TOWER_ARCHER && item.Key != STRATEGIC_SPIKES)
 				gacha.elements.Add(item.Value);
 
 		gacha.minArrows = 5;
