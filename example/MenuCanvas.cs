@@ -138,6 +138,7 @@ public static partial class Scenes
 	{
 		Button(panel, "GoldShortcut", menu.OpenGoldShortcut);
 		Button(panel, "GemsShortcut", menu.OpenGemsShortcut);
+		Button(panel, "EnergyVideoButton", () => AdsManager.instance.EnergyVideo());
 	}
 
 	/// <summary>

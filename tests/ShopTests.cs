@@ -252,7 +252,7 @@ public class ShopTests : GameTest
 		StartMenu();
 		User.SetEnergy(1, false, false);
 
-		AdsManager.instance.EnergyVideo();
+		Click(GUIManagerMenu.instance.playerInfoPanel.transform.Find("EnergyVideoButton").GetComponent<Button>());
 		Assert.True(GUIManagerMenu.instance.adsBlocker.activeSelf);
 		Assert.Equal("refillEnergy", Last("customADRequest").Parameters["customADName"]);
 		EngineHost.Step();
