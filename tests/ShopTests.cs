@@ -399,7 +399,7 @@ public class ShopTests : GameTest
 		Assert.Equal(3 * 24 * 3600, missYou.seconds);
 		Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("NOTIFICATION_SKULLS_MISS_YOU").Replace("\\n", "\n"), missYou.message);
 
-		NotificationsManager.CreateNotification("SKULLS_MISS_YOU", "Skull Towers", "again", 60);
+		NotificationsManager.CreateNotification("SKULLS_MISS_YOU", missYou.title, "again", 60);
 		Assert.Equal("again", Assert.Single(scheduled).message);
 		Assert.Equal(scheduled[0].id, PlayerPrefs.GetInt("LocalNotification_SKULLS_MISS_YOU"));
 

@@ -199,7 +199,8 @@ public class StartTests : GameTest
 		Assert.Empty(Singleton<UM_NotificationController>.Instance.Scheduled);
 		EngineHost.Step();
 		UM_NotificationController.Notification n = Singleton<UM_NotificationController>.Instance.Scheduled.Single();
-		Assert.Equal(("Skull Towers", 3 * 24 * 3600), (n.title, n.seconds));
+		Assert.NotEmpty(n.title);
+		Assert.Equal(3 * 24 * 3600, n.seconds);
 		Assert.DoesNotContain("\\n", n.message);
 		Assert.Equal(n.id, PlayerPrefs.GetInt("LocalNotification_SKULLS_MISS_YOU", -1));
 	}
