@@ -35,16 +35,18 @@ public static partial class Scenes
 
 	static readonly ELEMENT_TYPE[] BracerKinds = { BRACER_SOFT_LEATHER, BRACER_GOBLIN };
 
-	// Towers with their element and build cost; the archer tower is the player's first.
-	static readonly (ELEMENT_TYPE type, Damage.DAMAGE_TYPE damage, int cost)[] TowerKinds =
+	// Towers with their element, build cost, range and shots a second; the archer tower is the
+	// player's first.
+	static readonly (ELEMENT_TYPE type, Damage.DAMAGE_TYPE damage, int cost, float range, float rate)[] TowerKinds =
 	{
-		(TOWER_ARCHER, Damage.DAMAGE_TYPE.NORMAL, 40), (TOWER_FIRE, Damage.DAMAGE_TYPE.FIRE, 60),
-		(TOWER_ICE, Damage.DAMAGE_TYPE.ICE, 60), (TOWER_POISON, Damage.DAMAGE_TYPE.POISON, 60),
-		(TOWER_ELECTRIC, Damage.DAMAGE_TYPE.ELECTRIC, 60), (TOWER_EXPLOSIVE, Damage.DAMAGE_TYPE.EXPLOSIVE, 80),
-		(TOWER_STUN, Damage.DAMAGE_TYPE.STUN, 80),
+		(TOWER_ARCHER, Damage.DAMAGE_TYPE.NORMAL, 40, 6f, 1f), (TOWER_FIRE, Damage.DAMAGE_TYPE.FIRE, 60, 5f, 0.5f),
+		(TOWER_ICE, Damage.DAMAGE_TYPE.ICE, 60, 5f, 0.5f), (TOWER_POISON, Damage.DAMAGE_TYPE.POISON, 60, 5f, 0.5f),
+		(TOWER_ELECTRIC, Damage.DAMAGE_TYPE.ELECTRIC, 60, 5f, 0.5f), (TOWER_EXPLOSIVE, Damage.DAMAGE_TYPE.EXPLOSIVE, 80, 4f, 0.25f),
+		(TOWER_STUN, Damage.DAMAGE_TYPE.STUN, 80, 4f, 0.25f),
 	};
 
-	static readonly (ELEMENT_TYPE type, int cost)[] StrategicKinds = { (STRATEGIC_SPIKES, 30), (STRATEGIC_BARREL, 30) };
+	// The strategic objects are barricades, with their build cost and health.
+	static readonly (ELEMENT_TYPE type, int cost, int health)[] StrategicKinds = { (STRATEGIC_BARRICADE_WOOD, 30, 60), (STRATEGIC_BARRICADE_STONE, 50, 120) };
 
 	// Item prefabs by type: ItemInfo, GachaItem and the item's own component.
 	static Dictionary<ELEMENT_TYPE, GameObject> items;
@@ -98,10 +100,19 @@ public static partial class Scenes
 		{
 			GameObject go = Item(TowerKinds[i].type, ItemLevel(i, TowerKinds.Length));
 			Add<Towers>(go).type = TowerKinds[i].type;
-			Add<TowerAttack>(go).damage = new Damage { damage = 8, damageType = TowerKinds[i].damage, originDamage = Damage.ORIGIN_DAMAGE.OTHER };
+			TowerAttack attack = Add<TowerAttack>(go);
+			attack.damage = new Damage { damage = 8, damageType = TowerKinds[i].damage, originDamage = Damage.ORIGIN_DAMAGE.OTHER };
+			attack.range = TowerKinds[i].range;
+			attack.rate = TowerKinds[i].rate;
 		}
 		for (int i = 0; i < StrategicKinds.Length; i++)
-			Add<StrategicObject>(Item(StrategicKinds[i].type, GachaManager.LEVELS.LVL1)).type = StrategicKinds[i].type;
+		{
+			GameObject go = Item(StrategicKinds[i].type, GachaManager.LEVELS.LVL1);
+			Add<StrategicObject>(go).type = StrategicKinds[i].type;
+			BarricadeLogic barricade = Add<BarricadeLogic>(go);
+			barricade.health = StrategicKinds[i].health;
+			barricade.radius = 1.5f;
+		}
 	}
 
 	static List<ElementsStore.ElementInfo> Elements(IEnumerable<ELEMENT_TYPE> types, params ELEMENT_TYPE[] unlocked)
@@ -116,7 +127,7 @@ public static partial class Scenes
 	{
 		store.arrows = Elements(ArrowKinds.Select(a => a.type), ARROW_NORMAL, ARROW_ELECTRIC);
 		store.towers = Elements(TowerKinds.Select(t => t.type), TOWER_ARCHER);
-		store.strategics = Elements(StrategicKinds.Select(t => t.type), STRATEGIC_SPIKES);
+		store.strategics = Elements(StrategicKinds.Select(t => t.type), STRATEGIC_BARRICADE_WOOD);
 		store.bows = Elements(BowKinds.Select(b => b.type), BOW_BONE);
 		store.bracers = Elements(BracerKinds, BRACER_SOFT_LEATHER);
 	}
@@ -125,7 +136,7 @@ public static partial class Scenes
 	// and the element the level gives at some star within it.
 	static readonly (int energy, int stars, ELEMENT_TYPE item, int itemStars)[] PlayerLevels =
 	{
-		(12, 3, TOWER_FIRE, 2), (14, 7, ARROW_ICE, 3), (16, 12, TOWER_ICE, 4), (18, 18, STRATEGIC_BARREL, 4),
+		(12, 3, TOWER_FIRE, 2), (14, 7, ARROW_ICE, 3), (16, 12, TOWER_ICE, 4), (18, 18, STRATEGIC_BARRICADE_STONE, 4),
 		(20, 25, TOWER_POISON, 5), (22, 32, ARROW_POISON, 5), (24, 39, TOWER_ELECTRIC, 5),
 		(26, 46, TOWER_EXPLOSIVE, 5), (28, 54, TOWER_STUN, 6),
 	};
@@ -167,7 +178,7 @@ public static partial class Scenes
 	{
 		// Every item but the player's first ones can come out of a chest.
 		foreach (KeyValuePair<ELEMENT_TYPE, GameObject> item in items)
-			if (item.Key != ARROW_NORMAL && item.Key != BOW_BONE && item.Key != BRACER_SOFT_LEATHER && item.Key != TOWER_ARCHER && item.Key != STRATEGIC_SPIKES)
+			if (item.Key != ARROW_NORMAL && item.Key != BOW_BONE && item.Key != BRACER_SOFT_LEATHER && item.Key != TOWER_ARCHER && item.Key != STRATEGIC_BARRICADE_WOOD)
 				gacha.elements.Add(item.Value);
 
 		gacha.minArrows = 5;
@@ -353,7 +364,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The bases where towers (four) and strategic objects (two) are built.
+	/// The bases where towers (four, beside the paths) and strategic objects (two, on the paths)
+	/// are built.
 	/// </summary>
 	static GameObject Bases(string name)
 	{
@@ -363,7 +375,7 @@ public static partial class Scenes
 			BaseElement b = Add<BaseElement>(Wiring.Child(go.transform, "Base" + (i + 1)));
 			b.type = i < 4 ? BASE_TYPE.TOWER : BASE_TYPE.STRATEGIC;
 			b.panelUp = i % 2 == 1;
-			b.transform.position = new Vector3(i % 2 == 0 ? -2.5f : 2.5f, 0f, 6f + 4f * (i / 2));
+			b.transform.position = i < 4 ? new Vector3(i % 2 == 0 ? -2.5f : 2.5f, 0f, 6f + 4f * (i / 2)) : new Vector3(i % 2 == 0 ? -3.25f : 3.25f, 0f, 12f);
 			b.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
 		}
 		return go;
@@ -467,6 +479,8 @@ public static partial class Scenes
 	{
 		TutorialManager.TutorialInfo info = tutorial.tutorial;
 		info.stageInfo = Stage("Stage_Tutorial", 3, ENEMY_STATE.TUTORIAL_FROZEN);
+		// The knight comes well after the shield-bearer, whose lesson runs first.
+		info.stageInfo.GetComponent<StageInfo>().timeBetweenEnemies = 8f;
 		info.scenario = Wiring.Child(prefabs, "Scenario_Tutorial");
 		info.baseElements = Bases("Bases_Tutorial");
 		info.characterPosition = Position("CharacterPosition_Tutorial");
@@ -481,6 +495,8 @@ public static partial class Scenes
 		foreach (ELEMENT_TYPE e in new[] { ESCUDERO, MEDIEVAL, VIKINGO_GRANDE, GLADIADOR_PESADO, GUERRERO_CELTA, HEREJE })
 			info.enemies.Add(new TutorialManager.EnemyInfo { enemy = e, level = EnemyController.ENEMY_LEVEL.LVL1 });
 
+		// The tutorial's canvas covers the screen, so its points are screen points.
+		tutorial.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		tutorial.hand.AddComponent<RectTransform>();
 		int slots = (int)TutorialManager.TUTORIAL_STEPS.COMPLETED;
 		tutorial.handPositionsPhone = new Transform[slots];

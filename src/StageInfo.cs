@@ -102,6 +102,17 @@ public class StageInfo : MonoBehaviour
 		currentWave = 0;
 		ectoplasm = initialEctoplasm;
 		StartPhase(PHASE.CONSTRUCTION);
+
+		// The barricade lesson comes once after the main tutorial, in the first battle where the
+		// player can build a barricade, unless another lesson is running.
+		TutorialManager.TUTORIAL_STEPS step = TutorialManager.instance.currentStep;
+		if (GameManager.instance.tutorialDone && !GameManager.instance.tutorialBarricadeDone && (step.Equals(TutorialManager.TUTORIAL_STEPS.COMPLETED) || step.Equals(TutorialManager.TUTORIAL_STEPS.DISABLED)) &&
+			Array.Exists(LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>(), b => b.type.Equals(BASE_TYPE.STRATEGIC)) &&
+			ElementsStore.instance.strategics.Exists(s => s.state.Equals(ELEMENT_STATE.UNLOCKED)))
+		{
+			TutorialManager.instance.StartBarricadeTutorial();
+			TutorialManager.instance.StartStepBarricade(TutorialManager.TUTORIAL_STEPS.BARRICADE_STEP0);
+		}
 	}
 
 	void OnEnable()

@@ -133,6 +133,9 @@ public class TutorialManager : MonoBehaviour
 
   public static TutorialManager instance;
 
+  // How far from the hand, in screen points, a touch counts as on it.
+  const float handReach = 100f;
+
   private Coroutine deactivateBracerRoutine;
   private Coroutine waitForThrowRoutine;
 
@@ -159,6 +162,26 @@ public class TutorialManager : MonoBehaviour
     else
     {
       Destroy(gameObject);
+    }
+  }
+
+  /// <summary>
+  /// The lesson steps that only show the hand (the arrows got and loaded, the destructor monster
+  /// and its end) end with the player's touch where the hand points.
+  /// </summary>
+  void Update()
+  {
+    if (hand.activeSelf && (currentStep.Equals(TUTORIAL_STEPS.STEP1) || currentStep.Equals(TUTORIAL_STEPS.STEP2) || currentStep.Equals(TUTORIAL_STEPS.STEP11) || currentStep.Equals(TUTORIAL_STEPS.STEP12)))
+    {
+      foreach (Touch touch in Input.touches)
+      {
+        if (touch.phase == TouchPhase.Began && (touch.position - (Vector2)hand.transform.position).magnitude < handReach)
+        {
+          FinishStep();
+          StartStep(currentStep);
+          break;
+        }
+      }
     }
   }
 

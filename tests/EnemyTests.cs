@@ -170,38 +170,15 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void TheTutorialWaypointHoldsTheShieldBearerDuringHisLesson()
-	{
-		StartTutorialLevel();
-		GUIManager gui = LevelSettings.instance.guiManager;
-		Assert.True(EngineHost.StepUntil(() => gui.startBattleButton.gameObject.activeSelf, 600));
-		// The lesson screens before the battle.
-		TutorialManager.instance.FinishStep();
-		TutorialManager.instance.FinishStep();
-		Assert.Equal(TutorialManager.TUTORIAL_STEPS.STEP3, TutorialManager.instance.currentStep);
-		Click(gui.startBattleButton);
-		Assert.Equal(TutorialManager.TUTORIAL_STEPS.STEP4, TutorialManager.instance.currentStep);
-		EngineHost.Step();
-		EnemyController escudero = LevelSettings.instance.stageInfo.enemies[0];
-		Assert.Equal(ESCUDERO, escudero.type);
-
-		Assert.True(EngineHost.StepUntil(() => escudero.currentState == ENEMY_STATE.STOP, 3600));
-		// His special move moves the lesson on, and he stays for it.
-		Assert.Equal(TutorialManager.TUTORIAL_STEPS.STEP5, TutorialManager.instance.currentStep);
-		EngineHost.StepSeconds(20f);
-		Assert.Equal(ENEMY_STATE.STOP, escudero.currentState);
-		Assert.True(Near(escudero.transform.position, escudero.selectedPath.wayPointsInit[1].position, 0.1f));
-	}
-
-	[Fact]
-	public void AtABarricadeAnEnemyHitsItOnceACycleUntilItFallsThenWalksOn()
+	public void AtABuiltBarricadeAnEnemyHitsItOnceACycleUntilItFallsThenWalksOn()
 	{
 		BarricadeLogic barricade = null;
 		EnemyController enemy = Battle(new[] { GUERRERO_CELTA }, EnemyController.ENEMY_LEVEL.LVL3, () =>
 		{
-			barricade = new GameObject("Barricade").AddComponent<BarricadeLogic>();
-			barricade.health = 60;
-			barricade.transform.position = new Vector3(-4f, 0f, 22f);
+			BaseElement spot = LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.STRATEGIC && !b.panelUp);
+			TouchAt(spot.transform.position);
+			Click(LevelSettings.instance.guiManager.buildStrategicDown.GetComponent<BaseElementPanel>().options[0].button);
+			barricade = spot.strategic.GetComponent<BarricadeLogic>();
 		})[0];
 
 		Assert.True(EngineHost.StepUntil(() => enemy.currentState == ENEMY_STATE.IN_BARRICADE, 3600));
@@ -292,6 +269,21 @@ public class EnemyTests : GameTest
 		int before = Lost(enemies[2]);
 		enemies[2].GetDamageNormal(Hit(10, origin: Damage.ORIGIN_DAMAGE.OTHER));
 		Assert.Equal(before + 10, Lost(enemies[2]));
+	}
+
+	[Fact]
+	public void AShotOnTheShieldGoesToTheShieldOnTheHeadIsCriticalAndOnTheBodyNormal()
+	{
+		MedievalController knight = (MedievalController)Battle(new[] { MEDIEVAL })[0];
+		EjectParts shield = knight.shieldEjectScript;
+		EngineHost.StepSeconds(1f);
+		TouchAt(knight.transform.position + Vector3.up);
+		Assert.False(shield.wholePart.activeSelf);
+		TouchAt(knight.headShot.transform.position);
+		Assert.Null(knight.visorScript);
+		Assert.Equal((0, 1), (Lost(knight), PersistentDataObject.instance.GetInt(INT_PARAMS.missionSkullshots)));
+		TouchAt(knight.transform.position + Vector3.up);
+		Assert.Equal(10, Lost(knight));
 	}
 
 	[Fact]

@@ -43,11 +43,12 @@ public abstract class GameTest : IDisposable
 		EngineHost.StepSeconds(1.5f);
 	}
 
-	/// <summary>A player past the tutorial, in the main menu with the map.</summary>
+	/// <summary>A player past the tutorial and the barricade lesson, in the main menu with the map.</summary>
 	protected void StartMenu()
 	{
 		EngineHost.Reset(prefs);
 		PlayerPrefsX.SetBool("TUTORIAL", true);
+		PlayerPrefsX.SetBool("TUTORIAL_BARRICADE", true);
 		StartTitle();
 		PassTitle();
 		Assert.Equal(Scenes.Menu, EngineHost.ActiveScene);
@@ -91,14 +92,23 @@ public abstract class GameTest : IDisposable
 		Click(Gui.startBattleButton);
 	}
 
-	/// <summary>Kills each enemy of the wave with an arrow hit as it comes out, until the wave is over.</summary>
-	protected static void KillWave(Damage.DAMAGE_TYPE type = Damage.DAMAGE_TYPE.NORMAL)
+	/// <summary>Touches the screen where the world point shows, for a frame.</summary>
+	protected static void TouchAt(Vector3 world)
+	{
+		Vector3 v = LevelSettings.instance.gameCamera.WorldToViewportPoint(world);
+		EngineHost.SetTouches(new Touch { position = new Vector2(v.x * Screen.width, v.y * Screen.height), phase = TouchPhase.Began });
+		EngineHost.Step();
+	}
+
+	/// <summary>Shoots the wave's enemies with the arrow in hand, a touch on a body each frame, until the wave is over.</summary>
+	protected static void KillWave()
 	{
 		int wave = Stage.currentWave;
 		Assert.True(EngineHost.StepUntil(() =>
 		{
-			foreach (EnemyController e in Stage.enemies.Where(e => e.gameObject.activeSelf && !e.IsDead()).ToArray())
-				e.GetDamageNormal(new Damage { damage = 1000, damageType = type, originDamage = Damage.ORIGIN_DAMAGE.ARROW });
+			EnemyController e = Stage.enemies.FirstOrDefault(e => e.gameObject.activeSelf && !e.IsDead());
+			if (e != null)
+				TouchAt(e.transform.position + Vector3.up);
 			return Stage.currentWave > wave;
 		}, 3600));
 	}

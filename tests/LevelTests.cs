@@ -205,7 +205,7 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void KillingTheLastEnemyWinsAndRewardsCompleteTheLevelInTheMenu()
+	public void ALevelShotThroughWinsAndRewardsCompleteTheLevelInTheMenu()
 	{
 		StartFirstLevel();
 		int ectoplasm = Stage.ectoplasm;
@@ -221,6 +221,10 @@ public class LevelTests : GameTest
 		}
 		StartBattle();
 		KillWave();
+		// The gold the last enemy left is collected with a touch.
+		int gold = UserManager.instance.gold;
+		TouchAt(LevelSettings.instance.goldChest.transform.position);
+		Assert.Equal(gold + LevelSettings.instance.goldChest.gold, UserManager.instance.gold);
 		Assert.True(Gui.victory.activeSelf);
 		Assert.Equal(Stage.totalWaves, Count("oleada_victoria"));
 		EngineHost.StepSeconds(2.5f);
@@ -236,6 +240,54 @@ public class LevelTests : GameTest
 		Assert.True(GUIManagerMenu.instance.chestPanel.activeSelf);
 		Assert.Equal(LevelManager.instance.levels[0].coinsReward.easy, GachaManager.instance.goldReward);
 		Assert.Equal(1, Count("missionCompleted"));
+	}
+
+	[Fact]
+	public void ATouchInBattleShootsTheArrowInHandWhereItPoints()
+	{
+		StartFirstLevelWithArrows();
+		EnemyController enemy() => Stage.enemies[0];
+		TouchAt(Vector3.zero);
+		Assert.Equal(0, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
+		StartBattle();
+		Click(Gui.items[1]);
+		EngineHost.Step();
+		int health = enemy().health;
+
+		// The electric arrow hits the shield-bearer, weak to it, and is spent.
+		TouchAt(enemy().transform.position + Vector3.up);
+		Assert.Equal(health - 22, enemy().health);
+		Assert.Equal(4, UserManager.instance.selectedArrows[1].amount);
+		Assert.Equal("x4", Gui.items[1].transform.Find("Amount").GetComponent<Text>().text);
+		// A shot at nothing is lost; an empty slot fires nothing.
+		for (int i = 0; i < 5; i++)
+			TouchAt(new Vector3(20f, 0f, 0f));
+		Assert.Equal(0, UserManager.instance.selectedArrows[1].amount);
+		Assert.Equal(5, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
+		Click(Gui.items[0]);
+		TouchAt(enemy().transform.position + Vector3.up);
+		Assert.True(enemy().IsDead());
+		Assert.Equal((6, 1), (PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots), PersistentDataObject.instance.GetInt(INT_PARAMS.missionBasicArrows)));
+		// Paused, a touch shoots nothing.
+		Click(Gui.pauseButton);
+		TouchAt(Vector3.zero);
+		Assert.Equal(6, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
+	}
+
+	[Fact]
+	public void ABuiltTowerKillsTheEnemiesInItsRangeWithNoShotFired()
+	{
+		StartFirstLevel();
+		BaseElement near = LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.TOWER);
+		TouchAt(near.transform.position);
+		Click(Gui.buildTowerDown.GetComponent<BaseElementPanel>().options[0].button);
+		StartBattle();
+		EngineHost.Step();
+		EnemyController enemy = Stage.enemies[0];
+		Assert.True(EngineHost.StepUntil(() => Stage.currentWave > 0, 3600));
+		Assert.Equal(Damage.ORIGIN_DAMAGE.OTHER, enemy.deadDamage.originDamage);
+		Assert.False(LevelSettings.instance.characterController.IsDead());
+		Assert.Equal(0, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
 	}
 
 	[Fact]
@@ -440,11 +492,11 @@ public class LevelTests : GameTest
 		int ectoplasm = Stage.ectoplasm;
 
 		// Each panel opens beside its base on the canvas: left or right, below or above.
-		leftTower.OnMouseDown();
+		TouchAt(leftTower.transform.position);
 		Vector3 below = Gui.buildTowerDown.GetComponent<RectTransform>().anchoredPosition3D;
 		Assert.True(Gui.buildTowerDown.activeSelf);
 		Assert.True(below.x < 0f);
-		rightTower.OnMouseDown();
+		TouchAt(rightTower.transform.position);
 		Vector3 above = Gui.buildTowerUp.GetComponent<RectTransform>().anchoredPosition3D;
 		Assert.False(Gui.buildTowerDown.activeSelf);
 		Assert.True(above.x > 0f && above.y > below.y);
@@ -456,12 +508,12 @@ public class LevelTests : GameTest
 		Assert.Equal((ectoplasm -= build.options[0].cost).ToString(), Gui.extoplasmText.text);
 		Assert.Equal(1, Count("torre_construye"));
 
-		strategic.OnMouseDown();
+		TouchAt(strategic.transform.position);
 		BaseElementPanel buildStrategic = Gui.buildStrategicUp.GetComponent<BaseElementPanel>();
 		Click(buildStrategic.options[0].button);
 		Assert.NotNull(strategic.strategic);
 		Assert.Equal((ectoplasm -= buildStrategic.options[0].cost).ToString(), Gui.extoplasmText.text);
-		strategic.OnMouseDown();
+		TouchAt(strategic.transform.position);
 		Assert.True(Gui.deleteStrategic.activeSelf);
 		Click(Gui.deleteStrategic.GetComponent<DeleteStrategicPanel>().deleteButton);
 		Assert.True(strategic.strategic == null);
@@ -469,14 +521,14 @@ public class LevelTests : GameTest
 
 		// Bases answer only in construction: the wave brings the ectoplasm for the upgrade.
 		StartBattle();
-		rightTower.OnMouseDown();
+		TouchAt(rightTower.transform.position);
 		Assert.False(Gui.upgradeTower.activeSelf);
 		KillWave();
 
 		UpgradeTowerPanel upgrade = Gui.upgradeTower.GetComponent<UpgradeTowerPanel>();
 		TowerAttack attack = rightTower.tower.GetComponent<TowerAttack>();
 		int damage = attack.damage.damage;
-		rightTower.OnMouseDown();
+		TouchAt(rightTower.transform.position);
 		Assert.True(Gui.upgradeTower.activeSelf);
 		Assert.Equal(upgrade.upgradeCosts[0].ToString(), upgrade.upgradeCostText.text);
 		Click(upgrade.upgradeButton);
@@ -485,7 +537,7 @@ public class LevelTests : GameTest
 		Assert.Equal((ectoplasm + Stage.ectoplasmPerWave - upgrade.upgradeCosts[0]).ToString(), Gui.extoplasmText.text);
 		Assert.Equal(1, Count("torre_upgrade"));
 
-		rightTower.OnMouseDown();
+		TouchAt(rightTower.transform.position);
 		Click(upgrade.destroyButton);
 		Assert.True(rightTower.tower == null);
 		Assert.Equal(1, Count("torre_destruye"));

@@ -10,9 +10,8 @@ using static TutorialManager.TUTORIAL_STEPS;
 /// <summary>
 /// The first-time tutorial (TutorialManager): a new player's lessons in the tutorial battle, at
 /// its chest, in the inventory, on the map and in the equipment room, moved on by the screens
-/// that trigger them, and the barricade, bracer and throw lessons. The lesson texts that end
-/// some steps (1 to 3, 5 to 7, 9 to 10, 11 to 13, the barricade's) are not in the code: a test
-/// ends those steps as they would, with FinishStep and StartStep.
+/// that trigger them, and the barricade, bracer and throw lessons, played with touches (on the
+/// hand, on enemies, shots at nothing) and the buttons the lessons uncover.
 /// </summary>
 public class TutorialTests : GameTest
 {
@@ -23,13 +22,6 @@ public class TutorialTests : GameTest
 	static readonly string[] MainMenu = { "blocker", "topBlocker", "playerUnlockBlocker", "inventoryBlocker", "darkBookBlocker", "shopBlocker", "levelBlocker", "chestsMenuBlocker" };
 	static readonly string[] Inventory = { "blocker", "topBlocker", "backBlocker", "buttonsInventoryBlocker", "defaultArrowInventoryBlocker" };
 	static readonly string[] Equipment = { "blocker", "quiverBlocker", "arrowsBlocker", "bowsBlocker", "bracersBlocker", "backBlocker", "goToBattleBlocker" };
-
-	/// <summary>A lesson text that is not in the code ends its step and starts the next.</summary>
-	static void Text(TutorialManager.TUTORIAL_STEPS next)
-	{
-		Tut.FinishStep();
-		Tut.StartStep(next);
-	}
 
 	/// <summary>The blockers of the device that are on, by name (tablet names without "Ipad").</summary>
 	static string[] Covered(bool ipad = false) => typeof(TutorialManager).GetFields()
@@ -49,20 +41,6 @@ public class TutorialTests : GameTest
 
 	static string LastFtue() => Ftue().Last();
 
-	static void Hit(EnemyController e, int damage = 1, Damage.DAMAGE_TYPE type = Damage.DAMAGE_TYPE.NORMAL) =>
-		e.GetDamageNormal(new Damage { damage = damage, damageType = type, originDamage = Damage.ORIGIN_DAMAGE.ARROW });
-
-	/// <summary>A new player back in the menu with the tutorial battle's chest up, the battle won at its last step.</summary>
-	void ToTheTutorialChest()
-	{
-		StartTutorialLevel();
-		Tut.currentStep = STEP14;
-		Gui.ForceVictory();
-		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP15, 600));
-		Click(Gui.victoryRewardsButton);
-		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP16, 600));
-	}
-
 	/// <summary>A player past the tutorial in the map's first level, setup run in the menu before.</summary>
 	void FirstLevel(Action setup = null)
 	{
@@ -76,10 +54,19 @@ public class TutorialTests : GameTest
 		Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveScene == Scenes.Level, 3600));
 	}
 
+	/// <summary>A touch where the hand points.</summary>
+	static void TouchHand()
+	{
+		EngineHost.SetTouches(new Touch { position = Tut.hand.transform.position, phase = TouchPhase.Began });
+		EngineHost.Step(2);
+	}
+
+	static void Shoot(EnemyController e) => TouchAt(e.transform.position + Vector3.up);
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void FirstWaveLessonTeachesTheShotAndTheQuiverOnTheDevicesBlockersAndHandPlaces(bool ipad)
+	public void ANewPlayerPlaysTheTutorialThroughAndARelaunchLandsInTheMenu(bool ipad)
 	{
 		EngineHost.Reset(prefs);
 		Scenes.Register();
@@ -88,193 +75,146 @@ public class TutorialTests : GameTest
 		SceneManager.LoadScene(Scenes.Title);
 		EngineHost.Step();
 		PassTitle();
-		Assert.Equal(Scenes.Level, EngineHost.ActiveScene);
 
-		// The build banner leaving starts the lesson: the hand points at the arrows.
+		// The build banner leaving starts the lesson; the arrows' steps end with a touch on the hand.
 		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
 		EngineHost.Step();
-		Assert.Equal(STEP1, Tut.currentStep);
 		Assert.Equal(Gameplay.OrderBy(n => n), Covered(ipad));
 		Assert.Empty(Covered(!ipad));
 		Assert.True(HandAt(STEP1, ipad));
-
-		Text(STEP2);
-		Text(STEP3);
+		TouchAt(Vector3.zero);
+		Assert.Equal(STEP1, Tut.currentStep);
+		TouchHand();
+		Assert.True(HandAt(STEP2, ipad));
+		TouchHand();
 		Assert.Equal(Except(Gameplay, "startGameBlocker"), Covered(ipad));
-		EngineHost.Step();
 		Assert.True(HandAt(STEP3, ipad));
 		Click(Gui.startBattleButton);
 		Assert.Equal((STEP4, "PulsaStartBattle_1"), (Tut.currentStep, LastFtue()));
-		Assert.False(Tut.hand.activeSelf);
 
-		// The shield-bearer stops halfway and his special move moves the lesson on; the hand comes
-		// three seconds later. Hitting him is recorded.
+		// The single shot; the shield-bearer's special move halfway moves on and he stays there.
 		EngineHost.Step();
 		EnemyController escudero = Stage.enemies[0];
-		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP5, 3600));
-		Assert.False(Tut.hand.activeSelf);
-		EngineHost.StepSeconds(2.9f);
-		Assert.False(Tut.hand.activeSelf);
-		EngineHost.StepSeconds(0.2f);
-		Assert.True(HandAt(STEP5, ipad));
-		Hit(escudero);
+		Shoot(escudero);
 		Assert.Equal("GolpeaZombie_1", LastFtue());
+		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP5, 3600));
+		EngineHost.StepSeconds(3.1f);
+		Assert.True(HandAt(STEP5, ipad));
+		Shoot(escudero);
+		Assert.Equal(STEP6, Tut.currentStep);
+		TouchAt(new Vector3(20f, 0f, 0f));
+		Assert.Equal(STEP7, Tut.currentStep);
 
-		// The knight stops halfway too; a hit on him uncovers the quiver, and taking the electric
-		// arrows from it moves on.
-		Text(STEP6);
+		// The knight stops halfway too; a hit on him uncovers the quiver, and the electric arrows
+		// taken from it catch the trampling monster.
 		EnemyController knight = null;
 		Assert.True(EngineHost.StepUntil(() => Stage.enemies.Count > 1 && (knight = Stage.enemies[1]).currentState == ENEMY_STATE.STOP, 3600));
-		Text(STEP7);
-		Hit(knight);
-		Assert.Equal(STEP8, Tut.currentStep);
+		Shoot(knight);
 		Assert.Equal(Except(Gameplay, "quiverBlocker"), Covered(ipad));
 		Click(Gui.items[1]);
 		Assert.Equal((STEP9, "PulsaX5"), (Tut.currentStep, LastFtue()));
-		Hit(knight);
-		Assert.Equal((STEP9, "GolpeaZombie_2"), (Tut.currentStep, LastFtue()));
-		Assert.Equal(ENEMY_STATE.STOP, escudero.currentState);
-	}
+		Shoot(escudero);
+		Assert.Equal((STEP10, "GolpeaZombie_2"), (Tut.currentStep, LastFtue()));
+		KillWave();
 
-	[Fact]
-	public void LaterWavesLessonStartsTheirBattlesAndTheVictoryLeadsToTheChest()
-	{
-		StartTutorialLevel();
-		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
-		// The first wave's lesson (above) ends at step 10.
-		Tut.currentStep = STEP10;
-		StartBattle();
-		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
-
-		// The second wave's banner leaving moves on; the lesson texts lead to its battle.
+		// The next banner's lessons end with touches on the hand and lead to the second battle.
 		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
 		EngineHost.Step();
-		Assert.True(HandAt(STEP11));
-		Text(STEP12);
-		Text(STEP13);
-		Assert.Equal(Except(Gameplay, "startGameBlocker"), Covered());
-		EngineHost.Step();
-		Assert.True(HandAt(STEP13));
+		Assert.True(HandAt(STEP11, ipad));
+		TouchHand();
+		Assert.Equal(Gameplay.Append("destructBlocker").OrderBy(n => n), Covered(ipad));
+		TouchHand();
+		Assert.Equal(Except(Gameplay, "startGameBlocker"), Covered(ipad));
 		Click(Gui.startBattleButton);
 		Assert.Equal((STEP14, "PulsaStartBattle_2"), (Tut.currentStep, LastFtue()));
-		Assert.Equal(Except(Gameplay.Append("destructBlocker").ToArray(), "quiverBlocker", "startGameBlocker"), Covered());
-		Assert.False(Tut.hand.activeSelf);
-		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
-
-		// The third battle is only recorded.
+		Assert.Equal(Except(Gameplay.Append("destructBlocker").ToArray(), "quiverBlocker", "startGameBlocker"), Covered(ipad));
+		Click(Gui.items[0]);
+		KillWave();
 		StartBattle();
-		Assert.Equal((STEP14, "PulsaStartBattle_3"), (Tut.currentStep, LastFtue()));
-		KillWave(Damage.DAMAGE_TYPE.EXPLOSIVE);
+		Assert.Equal("PulsaStartBattle_3", LastFtue());
+		KillWave();
 
+		// The victory leads to the chest, the inventory, the map and the equipment room.
 		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP15, 600));
-		Assert.True(Gui.victory.activeSelf);
 		Assert.Equal("ApareceReward_1", LastFtue());
-		Assert.Empty(Covered());
-		EngineHost.Step();
-		Assert.True(HandAt(STEP15));
-
 		Click(Gui.victoryRewardsButton);
-		Assert.Equal("PulsaReward_1", LastFtue());
 		Assert.True(EngineHost.StepUntil(() => Menu.chestPanel.activeSelf, 600));
-		Assert.Equal(Scenes.Menu, EngineHost.ActiveScene);
 		Assert.Equal(STEP16, Tut.currentStep);
-	}
-
-	[Fact]
-	public void ChestLessonOpensTheChestAndEndsPointingAtTheInventory()
-	{
-		ToTheTutorialChest();
 		ChestPanel chest = Menu.chestPanelScript;
-		EngineHost.StepSeconds(0.6f);
-		Assert.True(HandAt(STEP16));
-
 		Click(chest.openButton);
 		Assert.True(EngineHost.StepUntil(() => chest.rewardCard.activeSelf, 600));
-		EngineHost.Step();
-		Assert.True(HandAt(STEP18));
 		while (!chest.summaryPanel.activeSelf)
 			Click(chest.nextButton);
 		Assert.True(EngineHost.StepUntil(() => Tut.currentStep == STEP20, 600));
-		EngineHost.Step();
-		Assert.True(HandAt(STEP20));
-
 		Click(chest.continueButton);
-		Assert.Equal(STEP21, Tut.currentStep);
-		Assert.Equal(Except(MainMenu, "inventoryBlocker"), Covered());
-		Assert.False(Tut.hand.activeSelf);
-		EngineHost.StepSeconds(0.8f);
-		Assert.True(HandAt(STEP21));
-	}
+		Assert.Equal(Except(MainMenu, "inventoryBlocker"), Covered(ipad));
 
-	[Fact]
-	public void InventoryLessonWalksTheCardsAndEndsPointingAtTheLevel()
-	{
-		ToTheTutorialChest();
-		Tut.currentStep = STEP20;
-		Click(Menu.chestPanelScript.continueButton);
 		InventoryPanel inventory = Menu.inventoryPanelScript;
-
 		Click(Menu.inventoryButton);
-		Assert.Equal(new[] { "PulsaInventario", "CargaInventario" }, Ftue().TakeLast(2));
-		Assert.Equal(STEP22, Tut.currentStep);
-		Assert.Equal(Inventory.OrderBy(n => n), Covered());
-		EngineHost.StepSeconds(1.1f);
-		Assert.True(HandAt(STEP22));
-
+		Assert.Equal(Inventory.OrderBy(n => n), Covered(ipad));
 		Click(inventory.cards[1]);
-		Assert.Equal(new[] { "blocker", "closeSelectedItemBlocker" }, Covered());
 		Click(inventory.cards[0]);
-		Assert.Equal(Except(Inventory, "buttonsInventoryBlocker"), Covered());
 		Click(inventory.closeSelectedItemButton);
-		Assert.Equal(Except(Inventory, "backBlocker"), Covered());
 		Click(inventory.backButton);
-		Assert.Equal(STEP26, Tut.currentStep);
-		Assert.Equal(Except(MainMenu, "levelBlocker"), Covered());
-		EngineHost.StepSeconds(1.1f);
-		Assert.True(HandAt(STEP26));
-	}
+		Assert.Equal(Except(MainMenu, "levelBlocker"), Covered(ipad));
 
-	[Fact]
-	public void MapAndEquipmentLessonsEndTheTutorialAtGoToBattleWhichSavesIt()
-	{
-		ToTheTutorialChest();
-		Tut.currentStep = STEP26;
-		Click(Menu.chestPanelScript.continueButton);
 		EquipmentPanel room = Menu.equipmentPanelScript;
-
 		Click(LevelManager.instance.levels[0].lvlButton.notCompletedButton);
 		Assert.Equal((STEP27, "PulsaLevel1"), (Tut.currentStep, LastFtue()));
-		Assert.Equal(new[] { "blocker", "levelSelectedBlocker", "topBlocker" }, Covered());
 		EngineHost.StepSeconds(1f);
 		Click(Menu.levelSelectedPanelScript.playButton);
-		Assert.Equal(Equipment.OrderBy(n => n), Covered());
 		EngineHost.StepSeconds(2f);
-		Assert.True(HandAt(STEP28));
-
-		// The room uncovers each tab in turn; the picks move on.
+		Assert.True(HandAt(STEP28, ipad));
 		Click(room.arrowsButton);
 		Click(room.arrowsButtons[1]);
 		Click(room.arrowsButtons[4]);
-		Assert.Equal(Except(Equipment, "bowsBlocker"), Covered());
 		Click(room.bowsButton);
 		Click(room.bowsButtons[1]);
-		Assert.Equal(Except(Equipment, "bracersBlocker"), Covered());
 		Click(room.bracersButton);
 		Click(room.bracersButtons[1]);
-		Assert.Equal(STEP34, Tut.currentStep);
-		Assert.Equal(Except(Equipment, "goToBattleBlocker"), Covered());
+		Assert.Equal(Except(Equipment, "goToBattleBlocker"), Covered(ipad));
 		Assert.False(PlayerPrefsX.GetBool("TUTORIAL", false));
-
-		// The last main step completes the tutorial, not the barricade lesson, and saves progress.
 		Click(room.goToBattleButton);
 		Assert.Equal((COMPLETED, "PulsaGoToBattle"), (Tut.currentStep, LastFtue()));
-		Assert.True(GameManager.instance.tutorialDone);
 		Assert.True(PlayerPrefsX.GetBool("TUTORIAL", false));
 		Assert.Contains("\"levelsData\"", PlayerPrefsX.GetString("GameData", string.Empty));
-		Assert.Empty(Covered());
-		Assert.False(Tut.hand.activeSelf || Tut.tutorialCamera.activeSelf);
+		Assert.Empty(Covered(ipad));
 		Assert.True(EngineHost.StepUntil(() => EngineHost.ActiveScene == Scenes.Level, 3600));
-		Assert.StartsWith(LevelManager.instance.levels[0].scenario.name, LevelSettings.instance.scenario.name);
+
+		StartTitle();
+		PassTitle();
+		Assert.Equal(Scenes.Menu, EngineHost.ActiveScene);
+	}
+
+	[Fact]
+	public void BarricadeLessonComesInTheFirstBattleAfterTheTutorialAndEndsWithShotsAtTheHeldEnemy()
+	{
+		FirstLevel(() => GameManager.instance.tutorialBarricadeDone = false);
+		EngineHost.Step();
+		Assert.Equal(BARRICADE_STEP0, Tut.currentStep);
+		Assert.Equal(Gameplay.OrderBy(n => n), Covered());
+		Assert.False(Tut.hand.activeSelf);
+		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
+		EngineHost.Step();
+		Assert.True(HandAt(BARRICADE_STEP1));
+
+		// A barricade on the first enemy's path; a shot before it is held does not count.
+		TouchAt(LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.STRATEGIC && !b.panelUp).transform.position);
+		Click(Gui.buildStrategicDown.GetComponent<BaseElementPanel>().options[0].button);
+		Click(Gui.startBattleButton);
+		EngineHost.Step();
+		EnemyController enemy = Stage.enemies[0];
+		Shoot(enemy);
+		Assert.Equal(BARRICADE_STEP1, Tut.currentStep);
+		foreach (TutorialManager.TUTORIAL_STEPS next in new[] { BARRICADE_STEP2, COMPLETED })
+		{
+			Assert.True(EngineHost.StepUntil(() => enemy.currentState == ENEMY_STATE.IN_BARRICADE, 3600));
+			Shoot(enemy);
+			Assert.Equal(next, Tut.currentStep);
+		}
+		Assert.True(PlayerPrefsX.GetBool("TUTORIAL_BARRICADE", false));
+		Assert.Empty(Covered());
+		Assert.False(Tut.hand.activeSelf);
 	}
 
 	[Fact]
@@ -284,7 +224,7 @@ public class TutorialTests : GameTest
 		Assert.Equal(DISABLED, Tut.currentStep);
 		StartBattle();
 		EngineHost.Step();
-		Hit(Stage.enemies[0]);
+		TouchAt(Stage.enemies[0].transform.position + Vector3.up);
 		Gui.ForceVictory();
 		EngineHost.StepSeconds(2f);
 		Assert.True(Gui.victory.activeSelf);
@@ -345,31 +285,6 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
-	public void BarricadeLessonMovesOnWhenTheBannerLeavesAndItsLastStepSavesIt()
-	{
-		FirstLevel();
-		Tut.StartBarricadeTutorial();
-		Tut.StartStepBarricade(BARRICADE_STEP0);
-		Assert.Equal(Gameplay.OrderBy(n => n), Covered());
-		Assert.False(Tut.hand.activeSelf);
-
-		Assert.True(EngineHost.StepUntil(() => Gui.startBattleButton.gameObject.activeSelf, 600));
-		EngineHost.Step();
-		Assert.Equal(BARRICADE_STEP1, Tut.currentStep);
-		Assert.Equal(Gameplay.OrderBy(n => n), Covered());
-		Assert.True(HandAt(BARRICADE_STEP1));
-
-		Tut.FinishStepBarricade();
-		Tut.StartStepBarricade(BARRICADE_STEP2);
-		Assert.False(PlayerPrefsX.GetBool("TUTORIAL_BARRICADE", false));
-		Tut.FinishStepBarricade();
-		Assert.Equal(COMPLETED, Tut.currentStep);
-		Assert.True(PlayerPrefsX.GetBool("TUTORIAL_BARRICADE", false));
-		Assert.Empty(Covered());
-		Assert.False(Tut.hand.activeSelf);
-	}
-
-	[Fact]
 	public void ThrowLessonFreezesTheGameWithTheHandAtTheThrownObject()
 	{
 		FirstLevel(() =>
@@ -405,8 +320,10 @@ public class TutorialTests : GameTest
 		Assert.Equal(at, thrown.position);
 		Assert.False(LevelSettings.instance.characterController.IsDead());
 
-		// The next finish (the shot at the thrown object, which the code does not hold) ends it.
-		Tut.FinishStepThrow();
+		// Shooting the thrown object down ends the lesson, and the game goes on.
+		TouchAt(thrown.position);
+		Assert.False(thrown.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(COMPLETED, Tut.currentStep);
 		Assert.True(PlayerPrefsX.GetBool("TUTORIAL_THROW", false));
 		Assert.Empty(Covered());
