@@ -2,8 +2,9 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The archer. He holds the equipped bow and bracer and the quiver chosen for the mission, and he
-/// falls when an enemy reaches the end of its path.
+/// The archer. He holds the equipped bow and bracer and the quiver chosen for the mission, shoots
+/// where the player touches in the action phase, and falls when an enemy reaches the end of its
+/// path.
 /// </summary>
 public class CharacterController : MonoBehaviour
 {

@@ -549,7 +549,7 @@ public class LevelTests : GameTest
 		StartFirstLevel();
 		ElementsStore.instance.UnlockElement(ELEMENT_TYPE.TOWER_ICE);
 		foreach (BaseElement b in LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().Where(e => e.panelUp))
-			b.OnMouseDown();
+			TouchAt(b.transform.position);
 		Assert.Equal(new[] { true, false, true, false }, Offered(Gui.buildTowerUp).Take(4));
 		Assert.Equal(new[] { true, false }, Offered(Gui.buildStrategicUp));
 	}
