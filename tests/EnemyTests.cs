@@ -277,12 +277,12 @@ public class EnemyTests : GameTest
 		MedievalController knight = (MedievalController)Battle(new[] { MEDIEVAL })[0];
 		EjectParts shield = knight.shieldEjectScript;
 		EngineHost.StepSeconds(1f);
-		TouchAt(knight.transform.position + Vector3.up);
+		Shoot(knight);
 		Assert.False(shield.wholePart.activeSelf);
 		TouchAt(knight.headShot.transform.position);
 		Assert.Null(knight.visorScript);
 		Assert.Equal((0, 1), (Lost(knight), PersistentDataObject.instance.GetInt(INT_PARAMS.missionSkullshots)));
-		TouchAt(knight.transform.position + Vector3.up);
+		Shoot(knight);
 		Assert.Equal(10, Lost(knight));
 	}
 

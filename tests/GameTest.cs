@@ -100,6 +100,9 @@ public abstract class GameTest : IDisposable
 		EngineHost.Step();
 	}
 
+	/// <summary>Touches the enemy's body: a shot at it in the action phase.</summary>
+	protected static void Shoot(EnemyController e) => TouchAt(e.transform.position + Vector3.up);
+
 	/// <summary>Shoots the wave's enemies with the arrow in hand, a touch on a body each frame, until the wave is over.</summary>
 	protected static void KillWave()
 	{
@@ -108,7 +111,7 @@ public abstract class GameTest : IDisposable
 		{
 			EnemyController e = Stage.enemies.FirstOrDefault(e => e.gameObject.activeSelf && !e.IsDead());
 			if (e != null)
-				TouchAt(e.transform.position + Vector3.up);
+				Shoot(e);
 			return Stage.currentWave > wave;
 		}, 3600));
 	}

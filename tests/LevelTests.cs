@@ -255,7 +255,7 @@ public class LevelTests : GameTest
 		int health = enemy().health;
 
 		// The electric arrow hits the shield-bearer, weak to it, and is spent.
-		TouchAt(enemy().transform.position + Vector3.up);
+		Shoot(enemy());
 		Assert.Equal(health - 22, enemy().health);
 		Assert.Equal(4, UserManager.instance.selectedArrows[1].amount);
 		Assert.Equal("x4", Gui.items[1].transform.Find("Amount").GetComponent<Text>().text);
@@ -265,7 +265,7 @@ public class LevelTests : GameTest
 		Assert.Equal(0, UserManager.instance.selectedArrows[1].amount);
 		Assert.Equal(5, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
 		Click(Gui.items[0]);
-		TouchAt(enemy().transform.position + Vector3.up);
+		Shoot(enemy());
 		Assert.True(enemy().IsDead());
 		Assert.Equal((6, 1), (PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots), PersistentDataObject.instance.GetInt(INT_PARAMS.missionBasicArrows)));
 		// Paused, a touch shoots nothing.

@@ -61,8 +61,6 @@ public class TutorialTests : GameTest
 		EngineHost.Step(2);
 	}
 
-	static void Shoot(EnemyController e) => TouchAt(e.transform.position + Vector3.up);
-
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -224,7 +222,7 @@ public class TutorialTests : GameTest
 		Assert.Equal(DISABLED, Tut.currentStep);
 		StartBattle();
 		EngineHost.Step();
-		TouchAt(Stage.enemies[0].transform.position + Vector3.up);
+		Shoot(Stage.enemies[0]);
 		Gui.ForceVictory();
 		EngineHost.StepSeconds(2f);
 		Assert.True(Gui.victory.activeSelf);
