@@ -302,7 +302,7 @@ public class EnemyController : MonoBehaviour
 	{
 	}
 
-	public void GetDamageNormal(Damage d)
+	public void GetDamageNormal(Damage d, ELEMENT_TYPE? type = null)
 	{
 		Utils.Log("Get Damage Normal Base");
 		if (!this.IsDead())
@@ -314,7 +314,7 @@ public class EnemyController : MonoBehaviour
 			{
 				damage.damage += Mathf.RoundToInt((float)damage.damage * (LevelSettings.instance.characterController.bracerScript.skillImproveTowerDamage.percentage * 0.01f));
 			}
-			this.ApplyDamage(damage, this.type);
+			this.ApplyDamage(damage, type ?? this.type);
 		}
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The attack of a tower: in the action phase, rate times a second, it hits the nearest living
-/// enemy within range with its damage.
+/// enemy within range with its damage, credited to the tower's type.
 /// </summary>
 public class TowerAttack : MonoBehaviour
 {
@@ -34,7 +34,7 @@ public class TowerAttack : MonoBehaviour
 		if (target != null)
 		{
 			nextShot = Time.time + 1f / rate;
-			target.GetDamageNormal(damage);
+			target.GetDamageNormal(damage, GetComponent<Towers>().type);
 		}
 	}
 }

@@ -82,6 +82,17 @@ public abstract class GameTest : IDisposable
 		EngineHost.StepSeconds(2f);
 	}
 
+	/// <summary>Presses the quest row's change button until it holds a quest of this kind (and match).</summary>
+	protected static Quest Draw(int index, QuestManager.QUEST_TYPES type, Func<Quest, bool> match = null)
+	{
+		QuestManager quests = QuestManager.instance;
+		Func<Quest, bool> wanted = q => q.questType == type && (match == null || match(q));
+		for (int i = 0; i < 500 && !wanted(quests.activeQuests[index].quest); i++)
+			quests.ChangeQuest(index);
+		Assert.True(wanted(quests.activeQuests[index].quest));
+		return quests.activeQuests[index].quest;
+	}
+
 	protected static GUIManager Gui => LevelSettings.instance.guiManager;
 	protected static StageInfo Stage => LevelSettings.instance.stageInfo;
 

@@ -278,6 +278,7 @@ public class LevelTests : GameTest
 	public void ABuiltTowerKillsTheEnemiesInItsRangeWithNoShotFired()
 	{
 		StartFirstLevel();
+		Quest quest = Draw(0, QuestManager.QUEST_TYPES.TOWERS, q => ((ItemQuest)q).itemType == ELEMENT_TYPE.TOWER_ARCHER);
 		BaseElement near = LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.TOWER);
 		TouchAt(near.transform.position);
 		Click(Gui.buildTowerDown.GetComponent<BaseElementPanel>().options[0].button);
@@ -288,6 +289,8 @@ public class LevelTests : GameTest
 		Assert.Equal(Damage.ORIGIN_DAMAGE.OTHER, enemy.deadDamage.originDamage);
 		Assert.False(LevelSettings.instance.characterController.IsDead());
 		Assert.Equal(0, PersistentDataObject.instance.GetInt(INT_PARAMS.missionShots));
+		// The archer-tower quest counts the tower's kills.
+		Assert.Equal(Math.Min(PersistentDataObject.instance.GetInt(INT_PARAMS.missionWaveEnemyArmySize), quest.target), quest.progress);
 	}
 
 	[Fact]

@@ -13,16 +13,6 @@ public class QuestTests : GameTest
 	static QuestManager Quests => QuestManager.instance;
 	static QuestPanel Panel => GUIManagerMenu.instance.questPanelScript;
 
-	/// <summary>Presses the row's change button until it holds a quest of this kind (and match).</summary>
-	static Quest Draw(int index, QUEST_TYPES type, Func<Quest, bool> match = null)
-	{
-		Func<Quest, bool> wanted = q => q.questType == type && (match == null || match(q));
-		for (int i = 0; i < 500 && !wanted(Quests.activeQuests[index].quest); i++)
-			Quests.ChangeQuest(index);
-		Assert.True(wanted(Quests.activeQuests[index].quest));
-		return Quests.activeQuests[index].quest;
-	}
-
 	static ELEMENT_TYPE Item(Quest q) => q is ItemQuest item ? item.itemType : ELEMENT_TYPE.ARROW_NORMAL;
 
 	/// <summary>What the battle reports for a quest's kind and item, as often as asked.</summary>
