@@ -263,8 +263,7 @@ public class AdsManager : MonoBehaviour
 
         Utils.Log("Continue Level video closed with result: " + result.Status + "and message: " + result.Message);
 
-        // A non-OK status takes neither branch, so no success or interrupt is logged and no UI
-        // callback runs.
+        // A non-OK status logs no success or interrupt, but the UI is told that the video failed.
         if (result.Status == AdStatus.OK)
         {
             // Only a completed playback grants the reward; an OK status with any other message
@@ -285,6 +284,10 @@ public class AdsManager : MonoBehaviour
                 LevelSettings.instance.guiManager.OnVideoFailed();
                 AnalyticsManager.instance.CustomADInterrupt();
             }
+        }
+        else
+        {
+            LevelSettings.instance.guiManager.OnVideoFailed();
         }
     }
 
@@ -312,6 +315,10 @@ public class AdsManager : MonoBehaviour
                 AnalyticsManager.instance.CustomADInterrupt();
             }
         }
+        else
+        {
+            GUIManagerMenu.instance.chestPanelScript.OnVideoFailed();
+        }
     }
 
     private void OnMultiplyGoldFinished(AdResult result)
@@ -337,6 +344,10 @@ public class AdsManager : MonoBehaviour
                 GUIManagerMenu.instance.chestPanelScript.OnVideoFailed();
                 AnalyticsManager.instance.CustomADInterrupt();
             }
+        }
+        else
+        {
+            GUIManagerMenu.instance.chestPanelScript.OnVideoFailed();
         }
     }
 
@@ -367,6 +378,10 @@ public class AdsManager : MonoBehaviour
                 GUIManagerMenu.instance.chestPanelScript.OnVideoFailed();
                 AnalyticsManager.instance.CustomADInterrupt();
             }
+        }
+        else
+        {
+            GUIManagerMenu.instance.chestPanelScript.OnVideoFailed();
         }
     }
 

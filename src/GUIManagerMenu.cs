@@ -896,6 +896,8 @@ public class GUIManagerMenu : MonoBehaviour
         if (timeoutRoutine != null) {
             StopCoroutine(timeoutRoutine);
         }
+        // The endless pulse ends with the blocker, so the next open starts the label afresh.
+        loadingLabel.DOKill();
         adsBlocker.SetActive(false);
     }
         

@@ -445,11 +445,14 @@ public class GameManager : MonoBehaviour
         PlayerPrefsX.SetFloat("SOUND_ACTIVE", soundVolume);
         PlayerPrefsX.SetFloat("MUSIC_ACTIVE", musicVolume);
 
-        // The listener is paused when both volumes are zero. Nothing here unpauses it when a
-        // volume is raised again.
+        // The listener is paused when both volumes are zero, and plays again when one is raised.
         if (soundVolume.Equals(0) && musicVolume.Equals(0))
         {
             UnityEngine.AudioListener.pause = true;
+        }
+        else
+        {
+            UnityEngine.AudioListener.pause = false;
         }
     }
 

@@ -83,6 +83,7 @@ public class InitDirector : MonoBehaviour
                 {
                     touched = true;
                     StartGame();
+                    break;
                 }
             }
         }

@@ -87,7 +87,8 @@ public class MapChestButton : MonoBehaviour
     {
         Utils.Log("UnlockChest");
 
-        // Shake loops forever until OpenChest kills it.
+        // Shake loops forever until OpenChest kills it; a shake from an earlier unlock ends first.
+        shakeTween.Kill(true);
         shakeTween = transform.DOShakePosition(3, 5, 30, 90, false, true).SetLoops(-1).SetEase(Ease.InOutExpo);
         
         glowChest.gameObject.SetActive(true);

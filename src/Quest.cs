@@ -55,12 +55,12 @@ public class Quest : MonoBehaviour
     public virtual void AddProgression(int amount)
     {
         progress += amount;
-        // Uses the current level's target, not the stored target, so a level change mid-quest
-        // changes when it completes.
-        if (questProgression[UserManager.instance.level].target <= progress)
+        // Uses the target stored when the quest started, the one the panel shows, so a level change
+        // mid-quest does not change when it completes.
+        if (target <= progress)
         {
             // Progress is clamped to the target, e.g. target 10 with progress 9 plus 3 stores 10.
-            progress = questProgression[UserManager.instance.level].target;
+            progress = target;
             completed = true;
             QuestManager.instance.CompleteQuest(this);
         }

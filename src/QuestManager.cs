@@ -131,10 +131,14 @@ public class QuestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets claimed but does not check completed or claimed first.
+    /// A reward already claimed is not given again.
     /// </summary>
     public void GiveReward(int index)
     {
+        if (activeQuests[index].claimed)
+        {
+            return;
+        }
         activeQuests[index].claimed = true;
         switch (activeQuests[index].quest.rewardType)
         {

@@ -79,7 +79,6 @@ public class SoundManager : MonoBehaviour
 	public void SetVolumeMusic(float volume)
 	{
 		musicVolume = volume;
-		UnpauseIfAudible();
 		EventsManager.ChangeSound();
 	}
 
@@ -89,19 +88,7 @@ public class SoundManager : MonoBehaviour
 	public void SetVolumeAll(float volume)
 	{
 		soundVolume = volume;
-		UnpauseIfAudible();
 		EventsManager.ChangeSound();
-	}
-
-	/// <summary>
-	/// The listener is paused when both volumes are zero; raising either one brings it back.
-	/// </summary>
-	void UnpauseIfAudible()
-	{
-		if (soundVolume > 0f || musicVolume > 0f)
-		{
-			AudioListener.pause = false;
-		}
 	}
 
 	string ClipName(AudioClip clip)

@@ -332,20 +332,23 @@ public class MenuPanelsTests : GameTest
 		Assert.Equal((GachaManager.instance.goldReward * 2).ToString(), panel.goldText.text);
 	}
 
-	[Fact]
-	public void InterruptedVideoGivesNothingAndKeepsTheOffer()
+	[Theory]
+	[InlineData(FyberTestAnswer.InterruptedVideo)]
+	[InlineData(FyberTestAnswer.ErrorVideo)]
+	public void InterruptedOrFailedVideoGivesNothingAndKeepsTheOffer(FyberTestAnswer answer)
 	{
 		StartMenu();
 		ChestPanel panel = OpenMapChest();
 		ToSummary(panel);
 		int gold = User.gold;
 
-		FyberTestControl.NextAnswer = FyberTestAnswer.InterruptedVideo;
+		FyberTestControl.NextAnswer = answer;
 		Click(panel.multiplyGoldButton);
 		EngineHost.Step(5);
 		Assert.Equal(gold, User.gold);
 		Assert.True(panel.multiplyGoldButton.gameObject.activeSelf);
-		Assert.Contains("customADInterrupt", Events());
+		Assert.Contains("Video not finished, no reward: MULTIPLY_GOLD", EngineHost.Log);
+		Assert.Equal(answer == FyberTestAnswer.InterruptedVideo, Events().Contains("customADInterrupt"));
 		Assert.DoesNotContain("customADSuccess", Events());
 	}
 
@@ -369,6 +372,11 @@ public class MenuPanelsTests : GameTest
 		Assert.False(Menu.noConnection.gameObject.activeSelf);
 		Assert.Equal(gold, User.gold);
 		Assert.True(panel.multiplyGoldButton.gameObject.activeSelf);
+
+		// The label's pulse ended with the blocker: opened again, it waits to pop in from nothing.
+		Click(panel.multiplyGoldButton);
+		EngineHost.Step();
+		Assert.Equal(Vector3.zero, Menu.loadingLabel.localScale);
 	}
 
 	[Fact]

@@ -145,6 +145,8 @@ public class QuestTests : GameTest
 
 		int gold = UserManager.instance.gold, gems = UserManager.instance.gems;
 		Click(Panel.buttons[1]);
+		// The row's claim handler run again gives nothing more.
+		Quests.ClaimReward(0);
 		Assert.Equal(gold + (reward == REWARD_TYPES.GOLD ? q.rewardAmount : 0), UserManager.instance.gold);
 		Assert.Equal(gems + (reward == REWARD_TYPES.GEMS ? q.rewardAmount : 0), UserManager.instance.gems);
 		Assert.False(Panel.buttons[1].interactable);
@@ -162,10 +164,15 @@ public class QuestTests : GameTest
 		StartMenu();
 		QuestState state = Quests.activeQuests[1];
 		Quest old = state.quest;
+		Quest kept = Draw(0, old.questType == QUEST_TYPES.BRACERS ? QUEST_TYPES.ARROWS : QUEST_TYPES.BRACERS);
 		Credit(old, old.target);
 		Assert.True(Panel.buttons[2].interactable);
 		UserManager.instance.AddStar(UserManager.instance.starLevels[0]);
 		Assert.Equal(1, UserManager.instance.level);
+		// A quest drawn before the level rose completes at the target it showed.
+		Credit(kept, kept.target);
+		Assert.True(Quests.activeQuests[0].completed);
+		Assert.Equal(kept.target + "/" + kept.target, Panel.fillTexts[1].text);
 
 		Quests.ChangeQuest(1);
 		EngineHost.Step();

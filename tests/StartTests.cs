@@ -131,6 +131,11 @@ public class StartTests : GameTest
 		SettingsPanel settings = GUIManagerMenu.instance.settingsPanel.GetComponent<SettingsPanel>();
 		Click(settings.musicOffButton);
 		Click(settings.soundsOffButton);
+		Assert.True(AudioListener.pause);
+		// Music on again plays again; off, both are off once more.
+		Click(settings.musicOnButton);
+		Assert.False(AudioListener.pause);
+		Click(settings.musicOffButton);
 		Assert.Equal(0f, SoundManager.instance.musicVolume);
 
 		StartTitle();

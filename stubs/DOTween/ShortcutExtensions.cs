@@ -65,6 +65,15 @@ namespace DG.Tweening
 			});
 		}
 
+		// Kills every tween running on the component and returns how many there were.
+		public static int DOKill(this Component target, bool complete = false)
+		{
+			Tween[] running = DOTween.tweens.FindAll(t => t.active && ReferenceEquals(t.target, target)).ToArray();
+			foreach (Tween t in running)
+				t.Kill(complete);
+			return running.Length;
+		}
+
 		// UI module
 
 		public static Tweener DOFade(this Image target, float endValue, float duration)

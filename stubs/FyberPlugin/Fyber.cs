@@ -24,6 +24,7 @@ namespace FyberPlugin
 		NoFill,           // AdNotAvailable
 		RequestFail,      // RequestFail with RequestError.Description "No internet connection"
 		InterruptedVideo, // a video is served but closed before the end (OK, "CLOSE_ABORTED")
+		ErrorVideo,       // a video is served but ends with an error (Error, "Video playback failed")
 		LateVideo         // a video is served as Video, but only 15 s (unscaled) after the request
 	}
 
@@ -126,7 +127,7 @@ namespace FyberPlugin
 						FyberCallback.RaiseRequestFail(new RequestError("No internet connection"));
 						break;
 					default:
-						FyberCallback.RaiseAdAvailable(new Ad(AdFormat.REWARDED_VIDEO, answer == FyberTestAnswer.InterruptedVideo, notifyUserOnCompletion));
+						FyberCallback.RaiseAdAvailable(new Ad(AdFormat.REWARDED_VIDEO, answer, notifyUserOnCompletion));
 						break;
 				}
 			}, answer == FyberTestAnswer.LateVideo ? 15f : 0f);
@@ -135,13 +136,13 @@ namespace FyberPlugin
 
 	public class Ad
 	{
-		readonly bool interrupted;
+		readonly FyberTestAnswer answer;
 		readonly bool notifyUserOnCompletion;
 
-		internal Ad(AdFormat adFormat, bool interrupted, bool notifyUserOnCompletion)
+		internal Ad(AdFormat adFormat, FyberTestAnswer answer, bool notifyUserOnCompletion)
 		{
 			AdFormat = adFormat;
-			this.interrupted = interrupted;
+			this.answer = answer;
 			this.notifyUserOnCompletion = notifyUserOnCompletion;
 		}
 
@@ -155,9 +156,11 @@ namespace FyberPlugin
 				FyberCallback.RaiseAdStarted(this);
 				FyberRunner.Later(() =>
 				{
-					if (!interrupted && notifyUserOnCompletion)
+					bool finished = answer != FyberTestAnswer.InterruptedVideo && answer != FyberTestAnswer.ErrorVideo;
+					if (finished && notifyUserOnCompletion)
 						Debug.Log("Fyber: reward earned");
-					FyberCallback.RaiseAdFinished(new AdResult(AdStatus.OK, interrupted ? "CLOSE_ABORTED" : "CLOSE_FINISHED"));
+					FyberCallback.RaiseAdFinished(answer == FyberTestAnswer.ErrorVideo ? new AdResult(AdStatus.Error, "Video playback failed")
+						: new AdResult(AdStatus.OK, finished ? "CLOSE_FINISHED" : "CLOSE_ABORTED"));
 				});
 			});
 		}
