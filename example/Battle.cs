@@ -31,6 +31,8 @@ public static partial class Scenes
 		Add<Image>(gui.victory);
 		// The pause board waits above the screen and drops to the middle.
 		gui.pauseUpPos.position = new Vector3(0f, Screen.height, 0f);
+		// The build banner stands in the screen's upper half.
+		gui.buildYourTowers.transform.position = new Vector3(0f, Screen.height / 4f, 0f);
 
 		BuildPanel(gui.buildTowerDown, true);
 		BuildPanel(gui.buildTowerUp, true);

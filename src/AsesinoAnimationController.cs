@@ -26,8 +26,8 @@ public class AsesinoAnimationController : EnemyAnimationController {
 		// The event fires 3 seconds into the clip; a clip shorter than that never calls
 		// ThrowAttack.
 		throwAttackEvent.time = 3;
-		// The event goes on the shared clip asset, so every instance using this clip adds another
-		// copy.
+		// The event goes on this enemy's own copy of the shared clip asset, so it is there once.
+		enemyAnim.AddClip(Instantiate(enemyAnim[ataqueAsesinoAnim].clip), ataqueAsesinoAnim);
 		enemyAnim[ataqueAsesinoAnim].clip.AddEvent (throwAttackEvent);
 	}
 	

@@ -63,9 +63,12 @@ public class EnemyAnimationController : MonoBehaviour {
 
 		barricadeEvent = new AnimationEvent();
 		barricadeEvent.functionName = "BarricadeAttack";
-		// Subclasses may change this time after base.Awake because the same event object is
-		// re-added in WaitForAddEvent.
+		// A subclass may change this time after base.Awake: the clip keeps a copy of the event, so
+		// the subclass adds it again, and WaitForAddEvent re-adds it with the new time.
 		barricadeEvent.time = 1; 
+		// Every enemy of a kind shares the clip asset, so each plays its own copy: the event is
+		// added to it once here, and cleared and added again by this enemy's own hits.
+		enemyAnim.AddClip(Instantiate(enemyAnim[attackAnim].clip), attackAnim);
 		enemyAnim[attackAnim].clip.AddEvent (barricadeEvent);
 	}
 
@@ -173,8 +176,8 @@ public class EnemyAnimationController : MonoBehaviour {
 
 	public void BarricadeAttack(){
 
-		// Clears every event on the attack clip so the hit lands once per cycle; this also removes
-		// any other events on that clip.
+		// Clears every event on this enemy's attack clip so the hit lands once per cycle; this also
+		// removes any other events on that clip.
 		enemyAnim[attackAnim].clip.events = null;
 		enemyController.AttackBarricade();
 		StartCoroutine(WaitForAddEvent());

@@ -174,7 +174,7 @@ public class EnemyController : MonoBehaviour
 		this.damage = new Damage();
 	}
 
-	private void Start()
+	protected void Start()
 	{
 		// selectedPath must be set before Start runs, and its wayPointsInit must hold at least one
 		// point.
@@ -207,7 +207,7 @@ public class EnemyController : MonoBehaviour
 		SkillStoleFromEnemy.OnStoleFromEnemy -= new SkillStoleFromEnemy.StoleFromEnemyEvent(this.StoleFromEnemy);
 	}
 
-	private void Update()
+	protected void Update()
 	{
 		// Elemental effects last timeTotalEffect seconds from the last GetNormal call, since any
 		// new effect calls GetNormal and resets the timer. After that the enemy is forced back to
@@ -289,7 +289,7 @@ public class EnemyController : MonoBehaviour
 		// Only yaw is kept, so the enemy never tilts with path slope.
 		localRotation.x = 0f;
 		localRotation.z = 0f;
-		base.transform.localRotation = Quaternion.Slerp(base.transform.localRotation, localRotation, Time.fixedDeltaTime * 10f);
+		base.transform.localRotation = Quaternion.Slerp(base.transform.localRotation, localRotation, Time.deltaTime * 10f);
 		base.transform.localPosition = vector;
 	}
 

@@ -7,16 +7,18 @@ public class EspartanoController : EnemyController
 	}
 
 	/// <summary>
-	/// This empty Start hides the base Start, so path setup does not run here.
+	/// This Start hides the base Start, so it runs the base path setup itself.
 	/// </summary>
 	private void Start()
 	{
+		base.Start();
 	}
 
 	/// <summary>
-	/// This empty Update hides the base Update, so no base movement or effect timer runs.
+	/// This Update hides the base Update, so it runs the base movement and effect timer itself.
 	/// </summary>
 	private void Update()
 	{
+		base.Update();
 	}
 }

@@ -162,6 +162,7 @@ public class GUIManager : MonoBehaviour
         posQuiverBoxPanel = quiverBoxPanel.transform.position;
         posRecoverArrowsButton = recoverArrowsButton.transform.position;
         posGemsObject = gemsObject.transform.position;
+        posBuildYourTowersPanel = buildYourTowers.transform.position;
 
         recoverArrowsCost.text = UserManager.instance.recoverArrowsCost.ToString();
 
@@ -931,8 +932,8 @@ public class GUIManager : MonoBehaviour
     public void ActivateBuildYourTowers()
     {
         buildYourTowers.SetActive(true);
-        // posBuildYourTowersPanel is never assigned in the code shown, so it keeps its default of
-        // zero and the target Y here is 0, not the banner's scene position.
+        // posBuildYourTowersPanel is the banner's scene position, saved in Awake before it is
+        // moved off screen.
         buildYourTowers.transform.DOMoveY(posBuildYourTowersPanel.y, .5f).SetDelay(.5f);
         // Both moves run on the same transform: the first lasts 0.3 s and ends near 0.8 s, and the
         // second starts at 2.5 s, so the banner holds for about 1.7 s before it leaves.

@@ -20,6 +20,8 @@ public class GaloAnimationController : EnemyAnimationController {
 		throwAttackEvent.functionName = "ThrowAttack";
 		// The event fires 4.3 s into the clip, matching how long the stone takes to arrive.
 		throwAttackEvent.time = 4.3f; // tarda en llegar la piedra tanto
+		// On this enemy's own copy of the shared clip asset, so the event is there once.
+		enemyAnim.AddClip(Instantiate(enemyAnim[ataqueGaloAnim].clip), ataqueGaloAnim);
 		enemyAnim[ataqueGaloAnim].clip.AddEvent (throwAttackEvent);
 	}
 		

@@ -19,14 +19,18 @@ public class GladiadorMedianoAnimationController : EnemyAnimationController {
 
 		GetAnimations();
 
-		// Changes the shared barricade event so it fires at 1.2 s; this takes effect because the
-		// event was added by reference in base.Awake.
+		// The barricade event fires at 1.2 s. The clip keeps a copy of the event that base.Awake
+		// added at 1 s, so this enemy's own attack clip gets the event again at the new time.
 		barricadeEvent.time = 1.2f;
+		enemyAnim[attackAnim].clip.events = null;
+		enemyAnim[attackAnim].clip.AddEvent (barricadeEvent);
 
 		AnimationEvent throwAttackEvent = new AnimationEvent();
 		throwAttackEvent.functionName = "ThrowAttack";
 		// The throw lands 3.8 s into the Gladiador attack clip.
 		throwAttackEvent.time = 3.8f;
+		// On this enemy's own copy of the shared clip asset, so the event is there once.
+		enemyAnim.AddClip(Instantiate(enemyAnim[ataqueGladiadorAnim].clip), ataqueGladiadorAnim);
 		enemyAnim[ataqueGladiadorAnim].clip.AddEvent (throwAttackEvent);
 
 

@@ -6,7 +6,8 @@ using System;
 public class GladiadorPesadoController : EnemyController
 {
     /// <summary>
-    /// The visor absorbs the first qualifying critical hit. visorHealth alone decides HasVisor.
+    /// The visor absorbs qualifying critical hits until its health runs out. visorHealth alone
+    /// decides HasVisor.
     /// </summary>
     [Header("Visor")]
     public int visorHealth;
@@ -122,12 +123,15 @@ public class GladiadorPesadoController : EnemyController
                 //2. if the bullet is not sensible to visor
                 if (HasVisor())
                 {
-                    // The visor ejects on the first such hit whatever health remains. With
-                    // visorHealth 30 and damage 10 it keeps 20, but visorScript is null, so later
-                    // critical hits go to the base.
+                    // The visor takes such hits until its health runs out, then ejects. With
+                    // visorHealth 30 and damage 10 it stays on with 20; once visorScript is null,
+                    // later critical hits go to the base.
                     visorHealth -= d.damage;//Update damage
-                    visorScript.Eject();
-                    visorScript = null;
+                    if (!HasVisor())
+                    {
+                        visorScript.Eject();
+                        visorScript = null;
+                    }
                 }
             }
             else
@@ -139,8 +143,7 @@ public class GladiadorPesadoController : EnemyController
 
     public override bool HasVisor()
     {
-        // This can stay true after the visor has ejected, whenever a hit left visorHealth above
-        // zero.
+        // The visor ejects when a hit leaves visorHealth at zero or below.
         return visorHealth > 0;
     }
 }

@@ -144,8 +144,11 @@ public class MedievalController : EnemyController
                 if (HasVisor())
                 {
                     visorHealth -= d.damage;//Update damage
-                    visorScript.Eject();
-                    visorScript = null;
+                    if (!HasVisor())
+                    {
+                        visorScript.Eject();
+                        visorScript = null;
+                    }
                 }
             }
             else

@@ -84,7 +84,7 @@ public class ParabolicMove : MonoBehaviour {
 		fulltime = -2 * speedY * 1 / -9.81f;
 		
 		initPos = transform.position;
-		endPos = new Vector3(speedX * fulltime,
+		endPos = initPos + new Vector3(speedX * fulltime,
 		                     MotionEq.ConstantLinearAccel(speedY, -9.81f, fulltime),
 		                     0f);
 	}

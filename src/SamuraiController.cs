@@ -8,12 +8,12 @@ public class SamuraiController : EnemyController
     // Use this for initialization
     void Start()
     {
-
+        base.Start();
     }
 
     // Update is called once per frame
     void Update()
     {
-
+        base.Update();
     }
 }

@@ -138,6 +138,7 @@ public class TutorialManager : MonoBehaviour
 
   private Coroutine deactivateBracerRoutine;
   private Coroutine waitForThrowRoutine;
+  private Coroutine activateHandRoutine;
 
   void Awake()
   {
@@ -368,7 +369,7 @@ public class TutorialManager : MonoBehaviour
   /// </summary>
   public void ActivateHand(float time = 0)
   {
-    StartCoroutine(ActivateHandDelayed(time));
+    activateHandRoutine = StartCoroutine(ActivateHandDelayed(time));
   }
 
   IEnumerator ActivateHandDelayed(float time)
@@ -393,6 +394,8 @@ public class TutorialManager : MonoBehaviour
 
   public void DeactivateHand()
   {
+    // A hand still waiting for its delay is not shown either.
+    if (activateHandRoutine != null) StopCoroutine(activateHandRoutine);
     hand.SetActive(false);
     tutorialCamera.SetActive(false);
   }

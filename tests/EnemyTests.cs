@@ -76,6 +76,15 @@ public class EnemyTests : GameTest
 
 	static EnemyAnimationController Clips(EnemyController e) => e.GetComponent<EnemyAnimationController>();
 
+	/// <summary>Builds a barricade on the first strategic base of the lower panel.</summary>
+	static BarricadeLogic BuildBarricade()
+	{
+		BaseElement spot = LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.STRATEGIC && !b.panelUp);
+		TouchAt(spot.transform.position);
+		Click(LevelSettings.instance.guiManager.buildStrategicDown.GetComponent<BaseElementPanel>().options[0].button);
+		return spot.strategic.GetComponent<BarricadeLogic>();
+	}
+
 	[Fact]
 	public void EnemiesWalkTheirPathTurningWithItAndTheFirstAtTheEndFellsTheArcher()
 	{
@@ -87,14 +96,8 @@ public class EnemyTests : GameTest
 		EngineHost.StepSeconds(4f);
 		for (int i = 0; i < enemies.Length; i++)
 		{
-			// The legionary, samurai, spartan and friar hide the base Start and Update: they stay.
-			bool still = enemies[i] is LegionarioController || enemies[i] is SamuraiController || enemies[i] is EspartanoController || enemies[i] is FraileController;
-			Assert.Equal(still, Near(enemies[i].transform.position, spawns[i]));
-			if (!still)
-			{
-				Assert.True(enemies[i].transform.position.z < spawns[i].z - 1f, enemies[i].type.ToString());
-				Assert.True(Near(Facing(enemies[i]), new Vector3(0f, 0f, -1f)), enemies[i].type.ToString());
-			}
+			Assert.True(enemies[i].transform.position.z < spawns[i].z - 1f, enemies[i].type.ToString());
+			Assert.True(Near(Facing(enemies[i]), new Vector3(0f, 0f, -1f)), enemies[i].type.ToString());
 		}
 
 		// Past the halfway waypoint the path bends towards the archer in the middle.
@@ -173,13 +176,10 @@ public class EnemyTests : GameTest
 	public void AtABuiltBarricadeAnEnemyHitsItOnceACycleUntilItFallsThenWalksOn()
 	{
 		BarricadeLogic barricade = null;
-		EnemyController enemy = Battle(new[] { GUERRERO_CELTA }, EnemyController.ENEMY_LEVEL.LVL3, () =>
-		{
-			BaseElement spot = LevelSettings.instance.baseElements.GetComponentsInChildren<BaseElement>().First(b => b.type == BASE_TYPE.STRATEGIC && !b.panelUp);
-			TouchAt(spot.transform.position);
-			Click(LevelSettings.instance.guiManager.buildStrategicDown.GetComponent<BaseElementPanel>().options[0].button);
-			barricade = spot.strategic.GetComponent<BarricadeLogic>();
-		})[0];
+		EnemyController[] pair = Battle(new[] { GUERRERO_CELTA, GUERRERO_CELTA }, EnemyController.ENEMY_LEVEL.LVL3, () => barricade = BuildBarricade());
+		// The second, on the other path, falls at once: the attack clip of the kind hits for one enemy alone.
+		EnemyController enemy = pair[0];
+		pair[1].GetDamageNormal(Hit(1000));
 
 		Assert.True(EngineHost.StepUntil(() => enemy.currentState == ENEMY_STATE.IN_BARRICADE, 3600));
 		Vector3 held = enemy.transform.position;
@@ -200,6 +200,28 @@ public class EnemyTests : GameTest
 		Assert.Equal(ENEMY_STATE.MOVING, enemy.currentState);
 		EngineHost.StepSeconds(1f);
 		Assert.True(enemy.transform.position.z < held.z - 0.1f);
+	}
+
+	[Fact]
+	public void AGladiatorThatHasThrownHitsABarricadeLaterInItsAttack()
+	{
+		BarricadeLogic barricade = null;
+		GladiadorMedianoController gladiator = (GladiadorMedianoController)Battle(new[] { GLADIADOR_MEDIANO }, EnemyController.ENEMY_LEVEL.LVL3, () =>
+		{
+			GameManager.instance.TutorialThrowDone();
+			Array.ForEach(Halfway(), w => w.exitState = ENEMY_STATE.THROW);
+			barricade = BuildBarricade();
+		})[0];
+		// The archer shoots the thrown object down, and the gladiator walks on to the barricade.
+		Assert.True(EngineHost.StepUntil(() => gladiator.throwable.activeSelf, 3600));
+		EngineHost.StepSeconds(0.5f);
+		TouchAt(gladiator.throwable.transform.position);
+		Assert.True(EngineHost.StepUntil(() => gladiator.currentState == ENEMY_STATE.ATTACK_BARRICADE, 3600));
+		// Its attack hits 1.2 s in, where the other kinds' hit at 1 s.
+		EngineHost.StepSeconds(1.15f);
+		Assert.Equal(60, barricade.health);
+		EngineHost.StepSeconds(0.1f);
+		Assert.True(barricade.health < 60);
 	}
 
 	[Fact]
@@ -280,14 +302,14 @@ public class EnemyTests : GameTest
 		Shoot(knight);
 		Assert.False(shield.wholePart.activeSelf);
 		TouchAt(knight.headShot.transform.position);
-		Assert.Null(knight.visorScript);
+		Assert.True(knight.visorHealth < 20);
 		Assert.Equal((0, 1), (Lost(knight), PersistentDataObject.instance.GetInt(INT_PARAMS.missionSkullshots)));
 		Shoot(knight);
 		Assert.Equal(10, Lost(knight));
 	}
 
 	[Fact]
-	public void ShieldsAndVisorsTakeTheFirstHitAndBreakOff()
+	public void ShieldsTakeTheFirstHitVisorsTakeHitsUpToTheirHealthAndBothBreakOff()
 	{
 		EnemyController[] enemies = Battle(new[] { MEDIEVAL, GLADIADOR_PESADO, ESCUDERO, MEDIEVAL }, EnemyController.ENEMY_LEVEL.LVL3);
 		MedievalController knight = (MedievalController)enemies[0];
@@ -303,12 +325,17 @@ public class EnemyTests : GameTest
 		knight.GetDamageShield(Hit(10), ARROW_NORMAL);
 		Assert.Equal(10, Lost(knight));
 
+		// A visor of 20 stays on after a hit of 10 and breaks off at the next.
+		knight.GetDamageCritical(Hit(10), ARROW_NORMAL);
+		Assert.NotNull(visor.transform.parent);
 		knight.GetDamageCritical(Hit(10), ARROW_NORMAL);
 		Assert.Equal(10, Lost(knight));
 		Assert.Null(visor.transform.parent);
 		knight.GetDamageCritical(Hit(10), ARROW_NORMAL);
 		Assert.Equal(20, Lost(knight));
 
+		gladiator.GetDamageCritical(Hit(10), ARROW_NORMAL);
+		Assert.NotNull(gladiator.visorScript);
 		gladiator.GetDamageCritical(Hit(10), ARROW_NORMAL);
 		Assert.Equal(0, Lost(gladiator));
 		Assert.Null(gladiator.visorScript);

@@ -56,12 +56,14 @@ public class LevelTests : GameTest
 		Assert.Equal("1/3", Gui.wavesText.text);
 		Assert.Equal(Stage.initialEctoplasm.ToString(), Gui.extoplasmText.text);
 		Assert.True(Gui.buildYourTowers.activeSelf);
+		Assert.Equal(Screen.height / 4f, Gui.buildYourTowers.transform.position.y);
 		Assert.False(Gui.startBattleButton.gameObject.activeSelf);
 		// The soft leather bracer has no skill: its panel is hidden.
 		Assert.False(Gui.bracerPanel.activeSelf);
 
 		EngineHost.StepSeconds(3f);
 		Assert.False(Gui.buildYourTowers.activeSelf);
+		Assert.Equal(Screen.height / 4f - 18f, Gui.buildYourTowers.transform.position.y);
 		Assert.True(Gui.startBattleButton.gameObject.activeSelf);
 	}
 

@@ -20,10 +20,11 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 		public AnimationEvent[] events { get => (AnimationEvent[])evts.Clone(); set => evts = value == null ? new AnimationEvent[0] : (AnimationEvent[])value.Clone(); }
 
+		// As in Unity, the clip keeps a copy: a later change to evt does not reach it.
 		public void AddEvent(AnimationEvent evt)
 		{
 			Array.Resize(ref evts, evts.Length + 1);
-			evts[evts.Length - 1] = evt;
+			evts[evts.Length - 1] = new AnimationEvent { functionName = evt.functionName, time = evt.time };
 		}
 
 		internal AnimationEvent[] raw => evts;
