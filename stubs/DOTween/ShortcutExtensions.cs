@@ -68,10 +68,10 @@ namespace DG.Tweening
 		// Kills every tween running on the component and returns how many there were.
 		public static int DOKill(this Component target, bool complete = false)
 		{
-			Tween[] running = DOTween.tweens.FindAll(t => t.active && ReferenceEquals(t.target, target)).ToArray();
+			var running = DOTween.tweens.FindAll(t => t.active && ReferenceEquals(t.target, target));
 			foreach (Tween t in running)
 				t.Kill(complete);
-			return running.Length;
+			return running.Count;
 		}
 
 		// UI module
